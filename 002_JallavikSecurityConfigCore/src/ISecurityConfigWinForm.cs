@@ -1,7 +1,6 @@
 namespace Jallavik.SecurityConfig.Core
 {
     using System.Windows.Forms;
-    using Jallavik.FileSync.Common.Helpers;
 
     /// <summary>
     /// Jallavik Security Configurator Based Form Interface

@@ -1,7 +1,6 @@
 namespace Jallavik.SecurityConfig.Core
 {
     using System;
-    using Jallavik.FileSync.Common.Helpers;
 
     /// <summary>
     /// Site Combo Helper for list/select sites
@@ -61,7 +60,7 @@ namespace Jallavik.SecurityConfig.Core
                     }
                     else // try to match the site
                     {
-                        foreach (Jallavik.FileSync.Common.DataConfiguration.SiteInformation si in form.IISReader.SiteInfoList)
+                        foreach (SecurityConfigurator.SiteInformation si in form.IISReader.SiteInfoList)
                         {
                             if (si.SiteName == form.SiteComboBox.SelectedItem.ToString())
                             {

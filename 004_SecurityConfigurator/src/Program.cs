@@ -88,6 +88,11 @@ namespace SecurityConfigurator
 		public static System.IntPtr m_hWnd = System.IntPtr.Zero;
 
 		/// <summary>
+		/// Callback of EnumChildWindows: return true to go on to the next child window.
+		/// </summary>
+		public delegate bool CallBackPtr(System.IntPtr hWnd, System.Int32 lParam);
+
+		/// <summary>
 		/// Four 32-bit fields in sequential layout. Their order must match the native struct.
 		/// </summary>
 		public struct RECT

@@ -17,7 +17,7 @@ namespace SecurityConfigurator
     /// <summary>
     /// ReadCMSConfigInfo
     /// </summary>
-    public class ReadCMSConfigInfo
+    public class ReadCMSConfigInfo : IReadCMSConfigInfo
     {
         #region Members
 
@@ -232,7 +232,7 @@ namespace SecurityConfigurator
                                     ASwebservicePath = ASwebservicePath.Substring(0, ASwebservicePath.LastIndexOf("/") + 1);
                                     ASwebservicePath += "assetmanagement/assetmanagement.asmx";
 
-                                    AssetManagement.SitePathsForSync siteData = new SecurityConfigurator.AssetManagement.AssetManagementService() { Url = ASwebservicePath }.GetDataForCurrentSite();
+                                    AssetManagement.SitePathsForSync siteData = new AssetManagement.AssetManagementService() { Url = ASwebservicePath }.GetDataForCurrentSite();
                                     
                                     if (locationFilesMissing[0])
                                     {

@@ -7,24 +7,6 @@ using System.Windows.Forms;
 
 namespace SecurityConfigurator
 {
-    static class Program
-    {
-        /// <summary>
-        /// The main entry point for the application.
-        /// </summary>
-        [STAThread]
-        static void Main()
-        {
-            // Must run before any window is created; visual styles only affect controls made after
-            // this call.
-            Application.EnableVisualStyles();
-            // Has to come before the first window is created, otherwise Windows Forms throws.
-            Application.SetCompatibleTextRenderingDefault(false);
-            // Blocks until the main window closes.
-            Application.Run(new SecurityConfigurator());
-        }
-    }
-
     /// <summary>
     /// Strongly typed list of SiteDbSettings
     /// </summary>

@@ -7,18 +7,18 @@ using System.DirectoryServices;
 using System.Xml;
 using Microsoft.Win32;
 using SecurityConfigHelp;
+using Jallavik.SecurityConfig.Core;
 using System.Diagnostics;
 using System.IO;
 using System.ServiceProcess;
 using System.Threading;
-using Jallavik.Cms.WebSearch;
 using Jallavik.FileSync.Common.Sync;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
 
 namespace SecurityConfigurator
 {
-	public partial class SecurityConfigurator : Form
+	public partial class SecurityConfigurator : Form, ISecurityConfigWinForm
 	{
 		/// <summary>
 		/// These constants build the help link in GetHelpLink: the XPath takes the alias as its one
@@ -86,7 +86,7 @@ namespace SecurityConfigurator
 		/// Folder of the service executable, taken from the service's ImagePath value. A missing
 		/// service key leaves the path empty.
 		/// </summary>
-		private string ServicePathOnly
+		public string ServicePathOnly
 		{
 			get
 			{
@@ -118,7 +118,7 @@ namespace SecurityConfigurator
 		/// Full ImagePath value. SaveClientCertificate passes it to OpenExeConfiguration, so the
 		/// service's own .config file is the one edited.
 		/// </summary>
-		private string ServicePath
+		public string ServicePath
 		{
 			get
 			{
@@ -145,6 +145,20 @@ namespace SecurityConfigurator
 				}
 			}
 		}
+
+		// The form's controls and site reader, as ISecurityConfigWinForm and CertificateManagerForm
+		// read them.
+		private readonly IISReadHelper iisReader = new IISReadHelper();
+		public IISReadHelper IISReader { get { return iisReader; } }
+		public ComboBox SiteComboBox { get { return siteCombo; } }
+		public Control DBNameLabel { get { return dbNameLabel; } }
+		public Control AssetsPathEdit { get { return assetsPathEdit; } }
+		public Control PrivateAssetsPathEdit { get { return privateAssetsPathEdit; } }
+		public Control LblAssetsPathEdit { get { return lblAssetsPathEdit; } }
+		public Control LblDBName { get { return lblDBName; } }
+		public Control LblDBServer { get { return lblDBServer; } }
+		public Control LblSiteId { get { return lblSiteID; } }
+		public string LocalServerText { get { return localServer.Text; } }
 
 		/// <summary>
 		/// Fills the combo with "All" and then each site name. It shows the first site's path and
@@ -237,7 +251,7 @@ namespace SecurityConfigurator
 		/// true locks the controls for a run. false re-enables them and chooses siteCombo or
 		/// remoteServer by which radio button is checked.
 		/// </summary>
-		private void UiState(bool Running)
+		public void UiState(bool Running)
 		{
 			if (Running)
 			{
@@ -909,7 +923,7 @@ namespace SecurityConfigurator
 		/// Stop waits at most 1 minute 30 seconds. Failures in stop or start are ignored apart from
 		/// clearing the status label. A service that is not running is only started.
 		/// </summary>
-		private void StopStartJallavikWindowsService()
+		public void StopStartJallavikWindowsService()
 		{
 			System.ServiceProcess.ServiceController oSC = new System.ServiceProcess.ServiceController();
 
@@ -1096,7 +1110,7 @@ namespace SecurityConfigurator
 		/// Invoke runs UpdateStatusText on the UI thread and waits for it. Called from the UI
 		/// thread it runs inline. The form's handle must already exist.
 		/// </summary>
-		private void UpdateStatusTextInWorkerThread(string msg)
+		public void UpdateStatusTextInWorkerThread(string msg)
 		{
 			this.Invoke(new UpdateStatusTextCallback(UpdateStatusText), new Object[] { msg });
 		}
@@ -1121,7 +1135,7 @@ namespace SecurityConfigurator
             this.PopulateDBLabels();
         }
 
-        private void PopulateDBLabels()
+        public void PopulateDBLabels()
         {
             // Server is the text between the first "=" and the next ";". Database starts 9
             // characters past "database", which is the length of "database=". For
