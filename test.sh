@@ -3,5 +3,5 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 dotnet build Security.sln -nologo -v q
-runner="${NUGET_PACKAGES:-$HOME/.nuget/packages}/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
+runner=tests/SecurityConfigurator.Tests/bin/Debug/net48/xunit.console.exe
 MONO_IOMAP=all xvfb-run -a mono "$runner" tests/SecurityConfigurator.Tests/bin/Debug/net48/SecurityConfigurator.Tests.dll

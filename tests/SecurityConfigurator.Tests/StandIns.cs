@@ -1,0 +1,123 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Windows.Forms;
+using Microsoft.Win32;
+
+namespace SecurityConfigurator.Tests
+{
+    /// <summary>
+    /// A run folder holding copies of the stand-in sites, IIS metabase and service; the service
+    /// registered in the tests' own Mono registry; the SQL Server stand-in on a free port. The
+    /// current folder is the run folder until Dispose, as when the program runs.
+    /// </summary>
+    public sealed class StandIns : IDisposable
+    {
+        public const string ServiceKey = @"SYSTEM\CurrentControlSet\Services\JallavikWindowsServices30";
+        public static readonly string Repo = FindRepo();
+        public static readonly string ProgramDir = Path.GetDirectoryName(Application.ExecutablePath);
+        public readonly string Dir = Path.Combine(Path.GetTempPath(), "sc-" + Guid.NewGuid().ToString("N"));
+        public readonly int Port = FreePort();
+        private readonly Process sql;
+        private readonly string previousDir = Environment.CurrentDirectory;
+
+        static StandIns()
+        {
+            Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "sc-registry-" + Process.GetCurrentProcess().Id));
+        }
+
+        public StandIns()
+        {
+            Copy(Path.Combine(Repo, "stubs", "sites"), Path.Combine(Dir, "sites"));
+            File.Move(Path.Combine(Dir, "sites", "MetaBase.xml"), Path.Combine(Dir, "MetaBase.xml"));
+            Directory.CreateDirectory(ServiceDir);
+            foreach (string file in Directory.GetFiles(Path.Combine(Repo, "stubs", "JallavikWindowsService", "bin", "Debug", "net48"), "JallavikWindowsService.exe*"))
+            {
+                File.Copy(file, Path.Combine(ServiceDir, Path.GetFileName(file)));
+            }
+            foreach (string webConfig in Directory.GetFiles(Path.Combine(Dir, "sites"), "web.config", SearchOption.AllDirectories))
+            {
+                File.WriteAllText(webConfig, File.ReadAllText(webConfig).Replace("127.0.0.1,14330;", "127.0.0.1," + Port + ";"));
+            }
+            Registry.LocalMachine.DeleteSubKeyTree(ServiceKey, false);
+            Registry.LocalMachine.CreateSubKey(ServiceKey).SetValue("ImagePath", ServiceExe);
+            Environment.SetEnvironmentVariable("IIS_METABASE", Path.Combine(Dir, "MetaBase.xml"));
+            Environment.CurrentDirectory = Dir;
+            sql = Mono(Path.Combine(Repo, "stubs", "SqlServer", "bin", "Debug", "net48", "SqlServerStandIn.exe") + " " + Port + " cmsuser Secret1");
+            sql.StandardOutput.ReadLine();
+        }
+
+        public string ServiceDir
+        {
+            get { return Path.Combine(Dir, "service"); }
+        }
+
+        public string ServiceExe
+        {
+            get { return Path.Combine(ServiceDir, "JallavikWindowsService.exe"); }
+        }
+
+        public static Process Mono(string arguments)
+        {
+            return Process.Start(new ProcessStartInfo("mono", arguments) { UseShellExecute = false, RedirectStandardOutput = true });
+        }
+
+        /// <summary>
+        /// The form as the program opens it: shown, so its Load has run.
+        /// </summary>
+        public static SecurityConfigurator OpenForm()
+        {
+            SecurityConfigurator form = new SecurityConfigurator();
+            form.Show();
+            Application.DoEvents();
+            return form;
+        }
+
+        public static void Copy(string from, string to)
+        {
+            Directory.CreateDirectory(to);
+            foreach (string file in Directory.GetFiles(from))
+            {
+                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
+            }
+            foreach (string dir in Directory.GetDirectories(from))
+            {
+                Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
+            }
+        }
+
+        public void Dispose()
+        {
+            sql.Kill();
+            sql.WaitForExit();
+            Environment.CurrentDirectory = previousDir;
+            Directory.Delete(Dir, true);
+            foreach (string file in new[] { "*.cer", "*.pvk", "*.pfx" }.SelectMany(p => Directory.GetFiles(ProgramDir, p)))
+            {
+                File.Delete(file);
+            }
+        }
+
+        private static int FreePort()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        private static string FindRepo()
+        {
+            string dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Security.sln")))
+            {
+                dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
+            }
+            return dir;
+        }
+    }
+}
