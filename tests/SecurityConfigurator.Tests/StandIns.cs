@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -74,6 +75,43 @@ namespace SecurityConfigurator.Tests
             form.Show();
             Application.DoEvents();
             return form;
+        }
+
+        /// <summary>
+        /// Runs the action while answering each message box it shows, in turn, with the button
+        /// named; "OK" once the answers run out. Returns the captions of the boxes shown.
+        /// </summary>
+        public static List<string> Answering(Action action, params string[] answers)
+        {
+            var captions = new List<string>();
+            var pending = new Queue<string>(answers);
+            var answered = new HashSet<Form>();
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += delegate
+            {
+                foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && !answered.Contains(f)).ToList())
+                {
+                    answered.Add(box);
+                    captions.Add(box.Text);
+                    string answer = pending.Count > 0 ? pending.Dequeue() : "OK";
+                    box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == answer).PerformClick();
+                }
+            };
+            timer.Start();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                timer.Stop();
+            }
+            return captions;
+        }
+
+        public static T Control<T>(Form form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
         }
 
         public static void Copy(string from, string to)
