@@ -7,6 +7,15 @@ namespace Jallavik.FileSync.Common.Sync
 {
     public class Section : ConfigurationSection
     {
+        /// <summary>
+        /// The section is always written whole. (Mono writes only the changed elements of a
+        /// section saved in Modified mode, and would drop the others from the file.)
+        /// </summary>
+        protected override string SerializeSection(ConfigurationElement parentElement, string name, ConfigurationSaveMode saveMode)
+        {
+            return base.SerializeSection(parentElement, name, ConfigurationSaveMode.Full);
+        }
+
         [ConfigurationProperty("publicCertificates")]
         public PublicCertificateCollection PublicCertificates
         {

@@ -93,6 +93,7 @@ namespace SecurityConfigurator.Tests
 
                 Generate(form, 0, "Yes");
                 Assert.Equal(first, File.ReadAllBytes(cer));
+                Assert.Equal(Host + "_SyncClient.pfx", ServiceSection(standIns.ServiceExe + ".config").EndPoints.Cast<EndPointElement>().Single().ClientCertificate);
 
                 StandIns.Control<CheckBox>(form, "forceRegeneration").Checked = true;
                 Generate(form, 0, "Yes");
