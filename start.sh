@@ -3,12 +3,14 @@
 # (RUN_DIR, default ./run): builds, copies the program and, on the first start, the stand-in
 # sites and service; starts the SQL Server stand-in (port SQL_PORT, default 14330) and registers
 # the service in the run folder's own Mono registry. The stand-ins end when the program ends.
+# "start.sh example" runs the example host (examples/CertificateManagerHost) instead.
 set -euo pipefail
 cd "$(dirname "$0")"
 SQL_PORT=${SQL_PORT:-14330}
 run=$(mkdir -p "${RUN_DIR:-run}" && cd "${RUN_DIR:-run}" && pwd)
 dotnet build Security.sln -nologo -v q >/dev/null
 cp -ru 004_SecurityConfigurator/bin/Debug/net48/. "$run/"
+cp -u examples/CertificateManagerHost/bin/Debug/net48/CertificateManagerHost.exe* "$run/"
 if [ ! -d "$run/sites" ]; then
   cp -r stubs/sites "$run/sites" && mv "$run/sites/MetaBase.xml" "$run/"
   mkdir -p "$run/service" && cp stubs/JallavikWindowsService/bin/Debug/net48/JallavikWindowsService.exe* "$run/service/"
@@ -19,6 +21,10 @@ mono "$run/service/JallavikWindowsService.exe" install >/dev/null
 mono stubs/SqlServer/bin/Debug/net48/SqlServerStandIn.exe "$SQL_PORT" cmsuser Secret1 >"$run/sqlserver.log" 2>&1 &
 trap 'kill $(jobs -p) 2>/dev/null || true' EXIT
 cd "$run"
+if [ "${1:-}" = example ]; then
+  mono CertificateManagerHost.exe
+  exit
+fi
 # Mono's runtime under the program's name, so that the program's process carries that name as it
 # does on Windows (its single-instance check looks for processes by name).
 ln -f "$(readlink -f "$(command -v mono)")" SecurityConfigurator 2>/dev/null || cp -u "$(readlink -f "$(command -v mono)")" SecurityConfigurator
