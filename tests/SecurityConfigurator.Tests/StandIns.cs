@@ -116,15 +116,8 @@ namespace SecurityConfigurator.Tests
 
         public static void Copy(string from, string to)
         {
-            Directory.CreateDirectory(to);
-            foreach (string file in Directory.GetFiles(from))
-            {
-                File.Copy(file, Path.Combine(to, Path.GetFileName(file)), true);
-            }
-            foreach (string dir in Directory.GetDirectories(from))
-            {
-                Copy(dir, Path.Combine(to, Path.GetFileName(dir)));
-            }
+            Directory.CreateDirectory(Path.GetDirectoryName(to));
+            Process.Start("cp", "-r \"" + from + "\" \"" + to + "\"").WaitForExit();
         }
 
         public void Dispose()
