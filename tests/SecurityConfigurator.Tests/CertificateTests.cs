@@ -88,7 +88,7 @@ namespace SecurityConfigurator.Tests
                 Generate(form, 0, "Yes");
                 string cer = Path.Combine(StandIns.ProgramDir, Host + "_SyncServer.cer");
                 var first = File.ReadAllBytes(cer);
-                Assert.Equal(new[] { "1/1", "2/2" }, Registry.LocalMachine.OpenSubKey(StandIns.ServiceKey + "\\Clients").GetValueNames().OrderBy(n => n));
+                Assert.Equal(new[] { "1/1", "2/2", "4/4" }, Registry.LocalMachine.OpenSubKey(StandIns.ServiceKey + "\\Clients").GetValueNames().OrderBy(n => n));
                 Assert.Equal(3, Names("sites/cms2", Host + "_SyncClient.*").Length);
 
                 Generate(form, 0, "Yes");

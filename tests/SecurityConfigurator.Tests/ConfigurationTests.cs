@@ -22,9 +22,9 @@ namespace SecurityConfigurator.Tests
                 {
                     new ReadCMSConfigInfo().SaveCMSConfigInfo();
                     var handler = new ConfigurationHandler(null, null);
-                    Assert.Equal(new[] { "ConnStr0", "ConnStr1" }, handler.GetDbConfigInfo().Select(c => c.Name));
+                    Assert.Equal(new[] { "ConnStr0", "ConnStr1", "ConnStr2" }, handler.GetDbConfigInfo().Select(c => c.Name));
                     var sites = handler.GetSiteConfigInfo();
-                    Assert.Equal(new[] { "http://localhost/workarea", "http://localhost:8080/workarea" }, sites.Select(s => s.SitePath));
+                    Assert.Equal(new[] { "http://localhost/workarea", "http://localhost:8080/workarea", "http://127.0.0.1:" + standIns.AssetPort + "/workarea" }, sites.Select(s => s.SitePath));
                     var cms2 = sites.Find("connstr1");
                     Assert.Equal(new object[] { "sitelocalhost:8080_workarea", "./sites/cms2", "CMS2_Public", "./sites/cms2\\assets", "mail.cms2.test", 25, "cms400", "true" },
                         new object[] { cms2.ConfigDir, cms2.PhysicalPath, cms2.PublishCatalog, cms2.AssetLocation, cms2.SMTPServer, cms2.SMTPPort, cms2.Type, cms2.Active });
@@ -34,8 +34,8 @@ namespace SecurityConfigurator.Tests
                     File.WriteAllText(webConfig, File.ReadAllText(webConfig).Replace("http://localhost:8080/workarea/ServerControlWS.asmx", "http://localhost/workarea/Other.asmx"));
                     new ReadCMSConfigInfo().SaveCMSConfigInfo();
                     handler = new ConfigurationHandler(null, null);
-                    Assert.Equal(new[] { "ConnStr0" }, handler.GetDbConfigInfo().Select(c => c.Name));
-                    Assert.Equal(new[] { "./sites/cms1" }, handler.GetSiteConfigInfo().Select(s => s.PhysicalPath));
+                    Assert.Equal(new[] { "ConnStr0", "ConnStr2" }, handler.GetDbConfigInfo().Select(c => c.Name));
+                    Assert.Equal(new[] { "./sites/cms1", "./sites/cms3" }, handler.GetSiteConfigInfo().Select(s => s.PhysicalPath));
                 }
             }
             finally

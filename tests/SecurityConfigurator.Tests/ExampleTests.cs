@@ -106,7 +106,7 @@ namespace SecurityConfigurator.Tests
                 form.SiteComboBox.SelectedIndexChanged += delegate { SiteComboHelper.HandleSiteCombo_SelectedIndexChangedEvent(form); };
                 form.SiteComboBox.Items.Clear();
                 form.IISReader.PopulateSiteCombo(form.SiteComboBox, form.DBNameLabel, form.AssetsPathEdit, form.PrivateAssetsPathEdit, form.ServicePathOnly);
-                Assert.Equal(new object[] { "All", "./sites/cms1", "./sites/cms2" }, form.SiteComboBox.Items.Cast<object>());
+                Assert.Equal(new object[] { "All", "./sites/cms1", "./sites/cms2", "./sites/cms3" }, form.SiteComboBox.Items.Cast<object>());
                 Assert.Equal(standIns.ServiceDir, form.PrivateAssetsPathEdit.Text);
 
                 form.SiteComboBox.SelectedIndex = 2;
@@ -116,9 +116,9 @@ namespace SecurityConfigurator.Tests
                 // With fewer sites than connection strings, the site is found by the name shown.
                 form.SiteComboBox.SelectedIndex = 0;
                 form.IISReader.SiteInfoList.RemoveAt(0);
-                form.SiteComboBox.Items[2] = "2";
-                form.SiteComboBox.SelectedIndex = 2;
-                Assert.Equal(new[] { "2", "./sites/cms2", "CMS2" }, new[] { form.LblSiteId.Text, form.AssetsPathEdit.Text, form.LblDBName.Text });
+                form.SiteComboBox.Items[3] = "2";
+                form.SiteComboBox.SelectedIndex = 3;
+                Assert.Equal(new[] { "2", "./sites/cms2", "CMS3" }, new[] { form.LblSiteId.Text, form.AssetsPathEdit.Text, form.LblDBName.Text });
             }
         }
     }

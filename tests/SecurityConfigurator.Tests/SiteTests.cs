@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -22,8 +23,8 @@ namespace SecurityConfigurator.Tests
                 var connections = read.GetCMSConnectionStrings();
                 var sites = read.GetCmsSites();
 
-                Assert.Equal(new[] { "./sites/cms1", "./sites/cms2" }, sites.Select(s => s.SitePhysicalPath));
-                Assert.Equal(new[] { "CMS1", "CMS2" }, connections.Select(c => c.ConnectionString.Split(';')[1].Substring(9)));
+                Assert.Equal(new[] { "./sites/cms1", "./sites/cms2", "./sites/cms3" }, sites.Select(s => s.SitePhysicalPath));
+                Assert.Equal(new[] { "CMS1", "CMS2", "CMS3" }, connections.Select(c => c.ConnectionString.Split(';')[1].Substring(9)));
                 var cms2 = sites[1];
                 Assert.Equal("/2", cms2.ApplicationName);
                 Assert.Equal("8080", cms2.SitePort);
@@ -36,12 +37,32 @@ namespace SecurityConfigurator.Tests
         }
 
         [Fact]
+        public void SiteMissingFoldersTakesThemFromItsAssetServiceWhenItAnswers()
+        {
+            using (var standIns = new StandIns())
+            {
+                // cms3, version 7.62, has no uploadedFiles and no uploadedImages folder.
+                Func<string[]> cms3Paths = () =>
+                {
+                    var read = new ReadCMSConfigInfo();
+                    read.GetCMSConnectionStrings();
+                    var cms3 = read.GetCmsSites().Single(s => s.SiteName == "4");
+                    return new[] { cms3.AssetLocation, cms3.PrivateAssetLocation, cms3.UploadedFilesLocation, cms3.UploadedImagesPath };
+                };
+                Assert.Equal(new[] { "./sites/cms3\\assets", "./sites/cms3\\privateassets", "./sites/cms3\\uploadedFiles", "./sites/cms3\\uploadedImages" }, cms3Paths());
+
+                standIns.StartAssetService();
+                Assert.Equal(new[] { "./sites/cms3\\assets", "./sites/cms3\\privateassets", "\\\\fileserver\\cms3\\uploadedFiles", "\\\\fileserver\\cms3\\uploadedImages" }, cms3Paths());
+            }
+        }
+
+        [Fact]
         public void MainWindowListsSitesAndShowsTheChosenOne()
         {
             using (var standIns = new StandIns())
             using (var form = StandIns.OpenForm())
             {
-                Assert.Equal(new object[] { "All", "1", "2" }, form.SiteComboBox.Items.Cast<object>());
+                Assert.Equal(new object[] { "All", "1", "2", "4" }, form.SiteComboBox.Items.Cast<object>());
                 Assert.Equal("*********************", form.LblDBServer.Text);
                 Assert.Equal("./sites/cms1", form.AssetsPathEdit.Text);
                 Assert.Equal(standIns.ServiceDir, form.PrivateAssetsPathEdit.Text);

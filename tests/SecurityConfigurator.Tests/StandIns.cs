@@ -22,7 +22,9 @@ namespace SecurityConfigurator.Tests
         public static readonly string ProgramDir = Path.GetDirectoryName(Application.ExecutablePath);
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "sc-" + Guid.NewGuid().ToString("N"));
         public readonly int Port = FreePort();
+        public readonly int AssetPort = FreePort();
         private readonly Process sql;
+        private Process assetService;
         private readonly string previousDir = Environment.CurrentDirectory;
 
         static StandIns()
@@ -41,7 +43,7 @@ namespace SecurityConfigurator.Tests
             }
             foreach (string webConfig in Directory.GetFiles(Path.Combine(Dir, "sites"), "web.config", SearchOption.AllDirectories))
             {
-                File.WriteAllText(webConfig, File.ReadAllText(webConfig).Replace("127.0.0.1,14330;", "127.0.0.1," + Port + ";"));
+                File.WriteAllText(webConfig, File.ReadAllText(webConfig).Replace("127.0.0.1,14330;", "127.0.0.1," + Port + ";").Replace("127.0.0.1:14380/", "127.0.0.1:" + AssetPort + "/"));
             }
             Registry.LocalMachine.DeleteSubKeyTree(ServiceKey, false);
             Registry.LocalMachine.CreateSubKey(ServiceKey).SetValue("ImagePath", ServiceExe);
@@ -49,6 +51,15 @@ namespace SecurityConfigurator.Tests
             Environment.CurrentDirectory = Dir;
             sql = Mono(Path.Combine(Repo, "stubs", "SqlServer", "bin", "Debug", "net48", "SqlServerStandIn.exe") + " " + Port + " cmsuser Secret1");
             sql.StandardOutput.ReadLine();
+        }
+
+        /// <summary>
+        /// Starts the asset management service of the site cms3.
+        /// </summary>
+        public void StartAssetService()
+        {
+            assetService = Mono(Path.Combine(Repo, "stubs", "AssetManagement", "bin", "Debug", "net48", "AssetManagementStandIn.exe") + " " + AssetPort + " \"" + Path.Combine(Dir, "sites", "cms3") + "\"");
+            assetService.StandardOutput.ReadLine();
         }
 
         public string ServiceDir
@@ -122,8 +133,11 @@ namespace SecurityConfigurator.Tests
 
         public void Dispose()
         {
-            sql.Kill();
-            sql.WaitForExit();
+            foreach (Process standIn in new[] { sql, assetService }.Where(p => p != null))
+            {
+                standIn.Kill();
+                standIn.WaitForExit();
+            }
             Environment.CurrentDirectory = previousDir;
             Directory.Delete(Dir, true);
             foreach (string file in new[] { "*.cer", "*.pvk", "*.pfx" }.SelectMany(p => Directory.GetFiles(ProgramDir, p)))
