@@ -7,6 +7,8 @@
 # "start.sh example" runs the example host (examples/CertificateManagerHost) instead.
 set -euo pipefail
 cd "$(dirname "$0")"
+# Without a display, the window opens in a virtual one.
+if [ -z "${DISPLAY:-}" ]; then exec xvfb-run -a -s "-screen 0 1024x768x24" bash "$0" "$@"; fi
 SQL_PORT=${SQL_PORT:-14330}
 ASSET_PORT=${ASSET_PORT:-14380}
 run=$(mkdir -p "${RUN_DIR:-run}" && cd "${RUN_DIR:-run}" && pwd)
