@@ -60,11 +60,12 @@ namespace System.ServiceProcess
         {
             using (RegistryKey key = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + ServiceName))
             {
-                if (key == null || key.GetValue("ImagePath") == null)
+                string imagePath = key == null ? null : (string)key.GetValue("ImagePath");
+                if (imagePath == null)
                 {
                     throw new InvalidOperationException("Service " + ServiceName + " was not found on computer '" + MachineName + "'.");
                 }
-                return (string)key.GetValue("ImagePath");
+                return imagePath;
             }
         }
     }

@@ -41,9 +41,9 @@ namespace SecurityConfigurator.Tests
             return Directory.GetFiles(dir, pattern).Select(Path.GetFileName).OrderBy(n => n).ToArray();
         }
 
-        private static object Services(string name)
+        private static object RegistryValue(string key, string name)
         {
-            return Registry.LocalMachine.OpenSubKey(StandIns.ServiceKey + "\\" + name)?.GetValue(name == "Server" ? Host : "1/1");
+            return Registry.LocalMachine.OpenSubKey(StandIns.ServiceKey + "\\" + key)?.GetValue(name);
         }
 
         [Fact]
@@ -74,8 +74,8 @@ namespace SecurityConfigurator.Tests
                 Assert.Equal(Host + "_SyncClient.pfx", ((Section)site.GetSection("jallavik.serviceModel")).EndPoints.Cast<EndPointElement>().Single().ClientCertificate);
                 Assert.Equal("", ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = "sites/cms2/web.config" }, ConfigurationUserLevel.None).AppSettings.Settings["encodedValue"].Value);
 
-                Assert.Equal(serverKey, Services("Server"));
-                Assert.Equal(serverKey, Services("Clients"));
+                Assert.Equal(serverKey, RegistryValue("Server", Host));
+                Assert.Equal(serverKey, RegistryValue("Clients", "1/1"));
             }
         }
 
@@ -99,7 +99,7 @@ namespace SecurityConfigurator.Tests
                 Generate(form, 0, "Yes");
                 var renewed = PublicKey(cer);
                 Assert.NotEqual(Convert.ToBase64String(first), renewed);
-                Assert.Equal(renewed, Services("Server"));
+                Assert.Equal(renewed, RegistryValue("Server", Host));
                 Assert.Equal(renewed, ServiceSection(standIns.ServiceExe + ".config").PublicCertificates.Cast<PublicCertificateElement>().Single().EncodedValue);
             }
         }
