@@ -10,7 +10,7 @@ namespace SecurityConfigurator.Tests
 {
     /// <summary>
     /// Rules that need no server: the makecert command line, the certificate grid's records,
-    /// the site db list's lookups and the site port.
+    /// the site db list's lookups, the site port and the core library's exception messages.
     /// </summary>
     public class RulesTests
     {
@@ -80,6 +80,17 @@ namespace SecurityConfigurator.Tests
             Assert.Equal("8080", site.SitePort);
             site.SitePort = "080";
             Assert.Equal("080", site.SitePort);
+        }
+
+        [Fact]
+        public void ExceptionHandlerHintsAdministratorOnlyWhenAccessIsDenied()
+        {
+            Assert.Equal(new[] { "Registry: Access is DENIED.\r\nThe operation did not succeed.\r\n\r\nPlease close the Security Configurator, run it as an Administrator and retry the operation." },
+                StandIns.Showing(() => SecurityConfiguratorExceptionHandler.HandleException(new UnauthorizedAccessException("Registry: Access is DENIED."))));
+
+            var other = new InvalidOperationException("Service not found.");
+            Assert.Equal(new[] { other.ToString() }, StandIns.Showing(() => SecurityConfiguratorExceptionHandler.HandleException(other)));
+            Assert.Empty(StandIns.Showing(() => SecurityConfiguratorExceptionHandler.HandleException(null)));
         }
     }
 }

@@ -82,7 +82,8 @@ namespace SecurityConfigurator.Tests
             using (var standIns = new StandIns())
             using (var form = StandIns.OpenForm())
             {
-                Assert.Equal("./sites/cms1/workarea/help/Documents/eSync/SecurityConfigurator.htm", form.GetHelpLink(0).Replace("\\", "/"));
+                Assert.Equal("./sites/cms1/workarea/help/Documents/Sync/SecurityConfigurator.htm", form.GetHelpLink(0).Replace("\\", "/"));
+                Assert.True(File.Exists(form.GetHelpLink(0)));
                 Assert.Equal("./sites/cms2/workarea/help/index.html?alias=esync_sec_cert", form.GetHelpLink(1).Replace("\\", "/"));
 
                 File.Delete("sites/cms2/workarea/collectiontopiclist.xml");

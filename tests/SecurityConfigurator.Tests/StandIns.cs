@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
 
@@ -94,6 +95,20 @@ namespace SecurityConfigurator.Tests
         /// </summary>
         public static List<string> Answering(Action action, params string[] answers)
         {
+            return Answer(action, box => box.Text, answers);
+        }
+
+        /// <summary>
+        /// Runs the action while answering each message box it shows with OK. Returns the
+        /// messages of the boxes shown.
+        /// </summary>
+        public static List<string> Showing(Action action)
+        {
+            return Answer(action, box => (string)box.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(box));
+        }
+
+        static List<string> Answer(Action action, Func<Form, string> read, params string[] answers)
+        {
             var captions = new List<string>();
             var pending = new Queue<string>(answers);
             var answered = new HashSet<Form>();
@@ -103,7 +118,7 @@ namespace SecurityConfigurator.Tests
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && !answered.Contains(f)).ToList())
                 {
                     answered.Add(box);
-                    captions.Add(box.Text);
+                    captions.Add(read(box));
                     string answer = pending.Count > 0 ? pending.Dequeue() : "OK";
                     box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == answer).PerformClick();
                 }
