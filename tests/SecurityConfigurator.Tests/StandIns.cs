@@ -109,7 +109,7 @@ namespace SecurityConfigurator.Tests
 
         static List<string> Answer(Action action, Func<Form, string> read, params string[] answers)
         {
-            var captions = new List<string>();
+            var shown = new List<string>();
             var pending = new Queue<string>(answers);
             var answered = new HashSet<Form>();
             var timer = new Timer { Interval = 50 };
@@ -118,7 +118,7 @@ namespace SecurityConfigurator.Tests
                 foreach (Form box in Application.OpenForms.Cast<Form>().Where(f => f.GetType().Name == "MessageBoxForm" && !answered.Contains(f)).ToList())
                 {
                     answered.Add(box);
-                    captions.Add(read(box));
+                    shown.Add(read(box));
                     string answer = pending.Count > 0 ? pending.Dequeue() : "OK";
                     box.Controls.OfType<Button>().First(b => b.Text.Replace("&", "") == answer).PerformClick();
                 }
@@ -132,7 +132,7 @@ namespace SecurityConfigurator.Tests
             {
                 timer.Stop();
             }
-            return captions;
+            return shown;
         }
 
         public static T Control<T>(Form form, string name) where T : Control
