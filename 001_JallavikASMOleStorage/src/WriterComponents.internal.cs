@@ -25,10 +25,9 @@ namespace Jallavik.ASM.OleStorage
     internal interface IStream
     {
         /// <summary>
-        /// Read takes the buffer as an out IntPtr, so the marshaller does not pass a caller buffer
-        /// in; callers must account for this when reading data.
+        /// Read fills the caller's buffer with up to cb bytes and returns how many it read.
         /// </summary>
-        int Read(out IntPtr pv, [In] int cb);
+        int Read([Out, MarshalAs(UnmanagedType.LPArray, SizeParamIndex = 1)] byte[] pv, [In] int cb);
         int Write([In] IntPtr pv, [In] int cb);
         long Seek([In] long dlibMove, [In] int dwOrigin);
         void SetSize([In] long libNewSize);
@@ -51,21 +50,21 @@ namespace Jallavik.ASM.OleStorage
         [PreserveSig]
         uint CreateStream([MarshalAs(UnmanagedType.LPWStr)] string pwcsName, Storage.Modes grfMode, int reserved1, int reserved2, out IStream ppstm);
         [PreserveSig]
-        uint OpenStream([MarshalAs(UnmanagedType.LPWStr)] string pwcsName, int reserved1, Storage.Modes grfMode, int reserved2, out IStream ppstm);
+        uint OpenStream([MarshalAs(UnmanagedType.LPWStr)] string pwcsName, IntPtr reserved1, Storage.Modes grfMode, int reserved2, out IStream ppstm);
         [PreserveSig]
         uint CreateStorage([MarshalAs(UnmanagedType.LPWStr)] string pwcsName, Storage.Modes grfMode, int reserved1, int reserved2, out IStorage ppstg);
         [PreserveSig]
-        uint OpenStorage([MarshalAs(UnmanagedType.LPWStr)] string pwcsName, int pstgPriority, Storage.Modes grfMode, int snbExclude, int reserved, out IStorage ppstg);
+        uint OpenStorage([MarshalAs(UnmanagedType.LPWStr)] string pwcsName, IntPtr pstgPriority, Storage.Modes grfMode, IntPtr snbExclude, int reserved, out IStorage ppstg);
         [PreserveSig]
-        uint CopyTo(int ciidExclude, ref Guid rgiidExclude, int snbExclude, [In] ref IStorage pstgDest);
+        uint CopyTo(int ciidExclude, ref Guid rgiidExclude, IntPtr snbExclude, [In, MarshalAs(UnmanagedType.Interface)] IStorage pstgDest);
         [PreserveSig]
-        uint MoveElementTo([MarshalAs(UnmanagedType.LPWStr)] string pwcsName, [In] ref IStorage pstgDest, [MarshalAs(UnmanagedType.LPWStr)] string pwcsNewName, int grfFlags);
+        uint MoveElementTo([MarshalAs(UnmanagedType.LPWStr)] string pwcsName, [In, MarshalAs(UnmanagedType.Interface)] IStorage pstgDest, [MarshalAs(UnmanagedType.LPWStr)] string pwcsNewName, int grfFlags);
         [PreserveSig]
         uint Commit(Storage.CommitFlags grfCommitFlags);
         [PreserveSig]
         uint Revert();
         [PreserveSig]
-        uint EnumElements(int reserved1, int reserved2, int reserved3, out IEnumSTATSTG ppenum);
+        uint EnumElements(int reserved1, IntPtr reserved2, int reserved3, out IEnumSTATSTG ppenum);
         [PreserveSig]
         uint DestroyElement([MarshalAs(UnmanagedType.LPWStr)] string pwcsName);
         [PreserveSig]
@@ -80,9 +79,10 @@ namespace Jallavik.ASM.OleStorage
         uint Stat(out StatStg pstatstg, StatStg.Flags grfStatFlag);
     }
     /// <summary>
-    /// Field order and widths follow the native STGOPTIONS; pwcsTemplateFile marshals as a string
-    /// pointer.
+    /// Field order and widths follow the native STGOPTIONS; pwcsTemplateFile marshals as a wide
+    /// string pointer.
     /// </summary>
+    [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
     internal struct STGOPTIONS
     {
         public short usVersion;

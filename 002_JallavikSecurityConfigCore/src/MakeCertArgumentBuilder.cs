@@ -1,6 +1,7 @@
 namespace Jallavik.SecurityConfig.Core
 {
     using System;
+    using System.Globalization;
     using System.Text;
 
     /// <summary>
@@ -42,16 +43,15 @@ namespace Jallavik.SecurityConfig.Core
             //// Validity period start date
             if (argument.ValidityPeriodStart != null)
             {
-                // The date uses month-first digits. Without an invariant culture the separator
-                // follows the current culture's date separator, so a culture with "." gives
-                // "01.31.2024" instead of "01/31/2024".
-                AppendToBuilder(argumentBuilder, MakeCertConstants.ValidityPeriodStart, argument.ValidityPeriodStart.Value.ToString("MM/dd/yyyy"));
+                // The date uses month-first digits with "/", whatever the current culture's date
+                // separator, e.g. "01/31/2024".
+                AppendToBuilder(argumentBuilder, MakeCertConstants.ValidityPeriodStart, argument.ValidityPeriodStart.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
             }
 
             //// Validity period end date
             if (argument.ValidityPeriodEnd != null)
             {
-                AppendToBuilder(argumentBuilder, MakeCertConstants.ValidityPeriodEnd, argument.ValidityPeriodEnd.Value.ToString("MM/dd/yyyy"));
+                AppendToBuilder(argumentBuilder, MakeCertConstants.ValidityPeriodEnd, argument.ValidityPeriodEnd.Value.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture));
             }
 
             //// Subject key type

@@ -24,7 +24,8 @@ namespace Jallavik.Cms.Instrumentation
     {
         private const string LOG_LEVEL_SWITCH = "LogLevel";
         private const string LOG_LEVEL_DESC = "Logging Level";
-        private static Log _instance;
+        // Created by the type initializer, which runs once even when two threads log first at once.
+        private static Log _instance = new Log();
         private Log()
         {
             // The switch level is read from the "LogLevel" switch in the application
@@ -47,7 +48,7 @@ namespace Jallavik.Cms.Instrumentation
         // Only one log instance...
         private static Log logInstance
         {
-            // All static methods share this single instance, created on first use.
+            // All static methods share this single instance, created when the class is first used.
             get
             {
                 if (_instance == null)
@@ -329,10 +330,13 @@ namespace Jallavik.Cms.Instrumentation
             {
                 string sMsg = string.Empty;
                 string stackInfo = logInstance.GetCallingMethodInfo();
+                // The lookup below reads the shared dictionary too, so it runs under the lock, while
+                // another thread may be adding its own stack.
+                lock (objToLockThread)
+                {
                 //this should be true as it should be found on the stack after being placed by WriteStartMethod
                 if (logInstance.threadSafeMethodStacks.ContainsKey(Thread.CurrentThread.ManagedThreadId) && (logInstance.threadSafeMethodStacks[Thread.CurrentThread.ManagedThreadId].Count > 0))
                 {
-                    lock (objToLockThread)
                     {
                         //Get the stack item and verify it's the correct one
                         StackTimerInfo stackData = logInstance.threadSafeMethodStacks[Thread.CurrentThread.ManagedThreadId].Peek();
@@ -369,7 +373,7 @@ namespace Jallavik.Cms.Instrumentation
                             sMsg = string.Format("Exit Method: {0} - no timer info available method stack missing exit or enter",
                                                      stackInfo);
                         }
-                    } // END of LOCK
+                    }
                 }
                 else
                 {
@@ -378,6 +382,7 @@ namespace Jallavik.Cms.Instrumentation
                     sMsg = string.Format("Exit Method: {0} - no timer info available method stack empty",
                                                      stackInfo);
                 }
+                } // END of LOCK
 
 
                 logInstance.BaseWrite(logInstance.BuildLogEntry(sMsg, LogLevel.Verbose, new string[] { "Tracing" }));
@@ -498,7 +503,7 @@ namespace Jallavik.Cms.Instrumentation
                     // on it.
                     foreach (ParameterInfo item in parInfo)
                     {
-                        sbRtn.Append((item.IsRetval) ? "ref " : "");
+                        sbRtn.Append((item.ParameterType.IsByRef && !item.IsOut) ? "ref " : "");
                         sbRtn.Append((item.IsOut) ? "out " : "");
 
                         sbRtn.Append(item.ParameterType.Name);

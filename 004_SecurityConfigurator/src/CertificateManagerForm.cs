@@ -243,7 +243,9 @@ namespace SecurityConfigurator
                 // Iterates over a copy, because RemoveKey changes the collection being enumerated.
                 foreach (Jallavik.FileSync.Common.Sync.PublicCertificateElement item in serviceSection.PublicCertificates.Cast<Jallavik.FileSync.Common.Sync.PublicCertificateElement>().ToList())
                 {
-                    if (item.Key.Contains(ComputerName))
+                    // Only this computer's own key: PC1 must not take PC10's. The suffix's letter
+                    // case may differ, as the listing allows.
+                    if (string.Equals(item.Key, ComputerName + "_SyncClient.cer", StringComparison.OrdinalIgnoreCase))
                     {
                         serviceSection.PublicCertificates.RemoveKey(item.Key);
                     }
@@ -252,13 +254,13 @@ namespace SecurityConfigurator
                 foreach (Jallavik.FileSync.Common.Sync.ServiceElement item in serviceSection.Services)
                 {
                     // This test is a substring match, while RemoveAll below drops only entries
-                    // equal to the exact name, with no trimming or case folding.
-                    if (item.ClientCertificates.Length > 0 && item.ClientCertificates.Contains(ComputerName + "_SyncClient.cer"))
+                    // equal to the name once trimmed, ignoring case as the listing does.
+                    if (item.ClientCertificates.Length > 0 && item.ClientCertificates.ToUpper().Contains((ComputerName + "_SyncClient.cer").ToUpper()))
                     {
                         List<string> clientCertList = new List<string>();
                         string aggregatedString = "";
                         clientCertList.AddRange(item.ClientCertificates.Split(','));
-                        clientCertList.RemoveAll(delegate (string cert) { return cert == ComputerName + "_SyncClient.cer"; });
+                        clientCertList.RemoveAll(delegate (string cert) { return string.Equals(cert.Trim(), ComputerName + "_SyncClient.cer", StringComparison.OrdinalIgnoreCase); });
                         // Aggregate throws on an empty list, hence the count check. Example:
                         // "A_SyncClient.cer,B_SyncClient.cer" minus A gives "B_SyncClient.cer";
                         // removing the only entry gives "".
@@ -269,12 +271,12 @@ namespace SecurityConfigurator
 
                 foreach (Jallavik.FileSync.Common.Sync.EndPointElement item in serviceSection.EndPoints)
                 {
-                    if (item.ClientCertificate.Length > 0 && item.ClientCertificate.Contains(ComputerName + "_SyncClient.pfx"))
+                    if (item.ClientCertificate.Length > 0 && item.ClientCertificate.ToUpper().Contains((ComputerName + "_SyncClient.pfx").ToUpper()))
                     {
                         List<string> endpointCertList = new List<string>();
                         string aggregatedString = "";
                         endpointCertList.AddRange(item.ClientCertificate.Split(','));
-                        endpointCertList.RemoveAll(delegate (string cert) { return cert == ComputerName + "_SyncClient.pfx"; });
+                        endpointCertList.RemoveAll(delegate (string cert) { return string.Equals(cert.Trim(), ComputerName + "_SyncClient.pfx", StringComparison.OrdinalIgnoreCase); });
                         aggregatedString = endpointCertList.Count > 0 ? endpointCertList.Aggregate((left, right) => (left + "," + right)) : "";
                         item.ClientCertificate = aggregatedString;
                     }

@@ -15,8 +15,7 @@ namespace SecurityConfigurator
         #region parameters
 
         /// <summary>
-        /// Opened once in the constructor; stays null if opening fails, and then every later call
-        /// on it throws NullReferenceException.
+        /// Opened once in the constructor, which throws when it cannot be opened.
         /// </summary>
         private  System.Configuration.Configuration _dataConfig;
         List<SiteInformation> _siteInfo;
@@ -45,6 +44,7 @@ namespace SecurityConfigurator
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
         }
         #endregion
@@ -97,8 +97,7 @@ namespace SecurityConfigurator
                     try
                     {
                         // Parsing as a Uri throws for a relative or malformed path, and the site
-                        // is then left out of siteDbStrings although its connection string was
-                        // already added above.
+                        // is then left out of siteDbStrings, and its connection string with it.
                         Uri uri = new Uri(sdbSettings.SitePath);
 
                         string configDir = sdbSettings.SitePath.Replace(uri.Scheme, "");
@@ -128,6 +127,7 @@ namespace SecurityConfigurator
                     catch (Exception ex)
                     {
                         Console.WriteLine(ex.Message);
+                        connStrSection.ConnectionStrings.Remove(sName);
                     }
                 }
             }

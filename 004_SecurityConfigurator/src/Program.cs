@@ -82,7 +82,7 @@ namespace SecurityConfigurator
 		public const int WM_KILLFOCUS = 0x0008;
 		public const int WM_ERASEBKGND = 0x0014;
 		public const int WM_MOUSEWHEEL = 0x0020A;
-		public const int WM_SHOWWINDOW = 0x00000040;
+		public const int WM_SHOWWINDOW = 0x00000018;
 		public const int HSHELL_GETMINRECT = (5);
 		#endregion
 		public static System.IntPtr m_hWnd = System.IntPtr.Zero;
@@ -150,7 +150,7 @@ namespace SecurityConfigurator
 		public static extern int RegisterWindowMessage(string msg);
 
 		[System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
-		public static extern bool DeregisterShellHook(IntPtr hWnd);
+		public static extern bool DeregisterShellHookWindow(IntPtr hWnd);
 
 		[System.Runtime.InteropServices.DllImport("user32.dll", CharSet = System.Runtime.InteropServices.CharSet.Auto, SetLastError = true)]
 		public static extern bool RegisterShellHookWindow(IntPtr hWnd);

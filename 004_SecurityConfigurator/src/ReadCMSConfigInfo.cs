@@ -165,8 +165,9 @@ namespace SecurityConfigurator
 
                             var searchSectionCollections = (Jallavik.Cms.WebSearch.Configuration)config.GetSection("webSearch");
                       
-                            // Catalogue names are taken from the first provider only.
-                            if (searchSectionCollections.DefaultProvider != null && searchSectionCollections.Providers != null && searchSectionCollections.Providers.Count >= 1)
+                            // Catalogue names are taken from the first provider only; a site without
+                            // the section has none.
+                            if (searchSectionCollections != null && searchSectionCollections.DefaultProvider != null && searchSectionCollections.Providers != null && searchSectionCollections.Providers.Count >= 1)
                             {
                                 webConfigPath.PubCatalogName = searchSectionCollections.Providers[0].Parameters["catalogName"];
                                 webConfigPath.PrivCatalogName =  searchSectionCollections.Providers[0].Parameters["privateCatalogName"];

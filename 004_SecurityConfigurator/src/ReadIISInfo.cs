@@ -72,12 +72,12 @@ namespace SecurityConfigurator
             {
                 int siteName = Convert.ToInt32(objEntry.Name);
                 // Binding text has the form "ip:port:host", so the part at index 1 is the port.
-                // Only the first binding is used.
-                var serverBindings = objEntry.Properties["ServerBindings"].Value.ToString().Split(':');
+                // Only the first binding is used; a site with several has one value each.
+                var serverBindings = objEntry.Properties["ServerBindings"][0].ToString().Split(':');
                 String portNumber = "80";
                 if (serverBindings.Length > 1)
                 {
-                    portNumber = objEntry.Properties["ServerBindings"].Value.ToString().Split(':')[1];
+                    portNumber = objEntry.Properties["ServerBindings"][0].ToString().Split(':')[1];
                 }
                 objEntry.Properties["ServerComment"].Value.ToString();
                 // Switches to the site's Root node; from here on objEntry is the root directory,
@@ -125,10 +125,11 @@ namespace SecurityConfigurator
                     }
                 }
                 // Only direct children of Root are scanned; deeper virtual directories are not
-                // found.
+                // found. A child that is no application (no AppRoot) belongs to the root's
+                // application and is passed over.
                 foreach (DirectoryEntry childEntry in chldNodes)
                 {
-                    if (string.Compare(childEntry.SchemaClassName, "IIsWebServer") == 0 || string.Compare(childEntry.SchemaClassName, "IIsWebDirectory") == 0 || string.Compare(childEntry.SchemaClassName, "IIsWebVirtualDir") == 0)
+                    if ((string.Compare(childEntry.SchemaClassName, "IIsWebServer") == 0 || string.Compare(childEntry.SchemaClassName, "IIsWebDirectory") == 0 || string.Compare(childEntry.SchemaClassName, "IIsWebVirtualDir") == 0) && childEntry.Properties["AppRoot"].Value != null)
                     {
                         SiteInformation siteInfo = new SiteInformation();
 

@@ -362,11 +362,13 @@ namespace SecurityConfigurator
                                     simpleProperty.Name != "type" &&
                                     simpleProperty.Name != "sitepath" &&
                                     simpleProperty.Name != "settings" &&
+                                    simpleProperty.Name != "active" &&
                                     simpleProperty.Name != "confdir" &&
                                     simpleProperty.Name != "physicalpath" &&
                                     simpleProperty.Name != "publishcatalog" &&
                                     simpleProperty.Name != "privatecatalog" &&
                                     simpleProperty.Name != "customdirs" &&
+                                    simpleProperty.Name != "customdirsexpa" &&
                                     simpleProperty.Name != "excludeexts" &&
                                     simpleProperty.Name != "assetloc" &&
                                     simpleProperty.Name != "privateassetloc" &&
@@ -505,6 +507,7 @@ namespace SecurityConfigurator
                         property.Name != "publishcatalog" &&
                         property.Name != "privatecatalog" &&
                         property.Name != "customdirs" &&
+                        property.Name != "customdirsexpa" &&
                         property.Name != "excludeexts" &&
                         property.Name != "assetloc" &&
                         property.Name != "privateassetloc" &&
@@ -543,9 +546,9 @@ namespace SecurityConfigurator
                     string value = _propertyNames[name];
                     string currentValue = GetProperty(name);
 
-                    // A null current value also counts as a change, so a name whose stored value
-                    // is null is written every time this runs and always reports dirty.
-                    if (currentValue == null || value != currentValue)
+                    // A name not yet among the properties is added; a known one is written only
+                    // when its value differs.
+                    if (!_properties.Contains(name) || value != currentValue)
                     {
                         SetProperty(name, value);
                         isDirty = true;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Data.SqlClient;
 using System.Windows.Forms;
 using System.Configuration;
 using System.DirectoryServices;
@@ -65,9 +66,9 @@ namespace SecurityConfigurator
 		{
 			try
 			{
-				// hh is the 12-hour clock, so 2:05:09 PM on 15 March 2024 gives 031524020509.LOG,
-				// the same name as 2:05:09 AM.
-				this.logFileName = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location) + Path.DirectorySeparatorChar + DateTime.Now.ToString("MMddyyhhmmss") + ".LOG";
+				// HH is the 24-hour clock, so 2:05:09 PM on 15 March 2024 gives 031524140509.LOG,
+				// and 2:05:09 AM gives 031524020509.LOG.
+				this.logFileName = Path.GetDirectoryName(System.Reflection.Assembly.GetEntryAssembly().Location) + Path.DirectorySeparatorChar + DateTime.Now.ToString("MMddyyHHmmss") + ".LOG";
 				writer = new StreamWriter(this.logFileName);
 				writer.AutoFlush = true;
 				// From here on Console.WriteLine goes to the log file. AutoFlush writes each line
@@ -99,8 +100,9 @@ namespace SecurityConfigurator
 					if (sk1 != null)
 					{
 						sPath = ((String)sk1.GetValue("ImagePath"));
+						sk1.Close();
 					}
-					return Path.GetDirectoryName(sPath);
+					return String.IsNullOrEmpty(sPath) ? String.Empty : Path.GetDirectoryName(sPath);
 				}
 				catch (Exception ex)
 				{
@@ -131,6 +133,7 @@ namespace SecurityConfigurator
 					if (sk1 != null)
 					{
 						sPath = ((String)sk1.GetValue("ImagePath"));
+						sk1.Close();
 					}
 					return sPath;
 				}
@@ -957,12 +960,11 @@ namespace SecurityConfigurator
 			// this is just the command, not the parameters
 			String executablePath = Path.GetDirectoryName(Application.ExecutablePath) + Path.DirectorySeparatorChar + @"ektroncert.exe";
 			// Validity runs from 01/01/2008 to ten years after today in UTC: a run on 15 March
-			// 2024 passes -e 03/15/2034. The '/' in the format is the current culture's date
-			// separator.
+			// 2024 passes -e 03/15/2034, with "/" whatever the current culture's date separator.
 			String CertificatePath = Path.GetDirectoryName(Application.ExecutablePath) + Path.DirectorySeparatorChar + certName;
 			DateTime dt = DateTime.UtcNow;
 			dt = dt.AddYears(10); //ten years from today.
-			string pvkDate = dt.ToString("MM/dd/yyyy");
+			string pvkDate = dt.ToString("MM/dd/yyyy", System.Globalization.CultureInfo.InvariantCulture);
 			String arguments = String.Format("-r -n \"CN={0}\" -b 01/01/2008 -e {1} -sky exchange \"{2}\" -sv \"{3}\"",
 												new Object[] { "jallavik", pvkDate, CertificatePath, Path.ChangeExtension(CertificatePath, "pvk") });
 
@@ -1096,7 +1098,7 @@ namespace SecurityConfigurator
 			{
 				remoteServer.Enabled = false;
 				browseClientCert.Enabled = false;
-				localServer.Enabled = true;
+				localServer.Enabled = false;
 				assetsPathEdit.Enabled = true;
 				browseAssets.Enabled = true;
 				privateAssetsPathEdit.Enabled = true;
@@ -1137,16 +1139,15 @@ namespace SecurityConfigurator
 
         public void PopulateDBLabels()
         {
-            // Server is the text between the first "=" and the next ";". Database starts 9
-            // characters past "database", which is the length of "database=". For
-            // "server=SQL1;database=CMS400;" the labels show SQL1 and CMS400. The match is
-            // case-sensitive, and each value needs a trailing ";".
-            string dbServerPieceTempString = this.dbNameLabel.Text.Substring(this.dbNameLabel.Text.IndexOf("=") + 1);
-			dbServerPieceTempString = dbServerPieceTempString.Substring(0, dbServerPieceTempString.IndexOf(";"));
+            // The labels show the connection string's server and database under any of their
+            // keywords ("server" or "data source", "database" or "initial catalog"), in any letter
+            // case and with or without a trailing ";". For "server=SQL1;database=CMS400;" the
+            // labels show SQL1 and CMS400.
+            SqlConnectionStringBuilder connection = new SqlConnectionStringBuilder(this.dbNameLabel.Text);
+            string dbServerPieceTempString = connection.DataSource;
 			this.lblDBServer.Text = dbServerPieceTempString;
 
-			string dbNamePieceTempString = this.dbNameLabel.Text.Substring(this.dbNameLabel.Text.IndexOf("database") + 9);
-			dbNamePieceTempString = dbNamePieceTempString.Substring(0, dbNamePieceTempString.IndexOf(";"));
+			string dbNamePieceTempString = connection.InitialCatalog;
 			this.lblDBName.Text = dbNamePieceTempString;
         }
 	}

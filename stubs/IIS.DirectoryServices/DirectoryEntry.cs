@@ -2,8 +2,9 @@
 // names a node of an IIS metabase XML file (the file that the environment variable IIS_METABASE
 // names, else MetaBase.xml in the current folder). Each element of that file with a Location
 // attribute is a node: its element name is the schema class, its attributes are the properties,
-// and the nodes whose Location lies one level below are its children. Paths are compared
-// without regard to case, as IIS does.
+// and the nodes whose Location lies one level below are its children. A property with several
+// values (such as a site's ServerBindings) holds them one a line. Paths are compared without
+// regard to case, as IIS does.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -129,25 +130,26 @@ namespace System.DirectoryServices
     }
 
     /// <summary>
-    /// The values of one property: none when the node lacks it.
+    /// The values of one property: none when the node lacks it. Value is the one value, or an
+    /// array when there are several.
     /// </summary>
     public class PropertyValueCollection
     {
-        private readonly string value;
+        private readonly string[] values;
 
         internal PropertyValueCollection(string value)
         {
-            this.value = value;
+            values = value == null ? new string[0] : value.Split('\n').Select(v => v.Trim()).ToArray();
         }
 
         public object Value
         {
-            get { return value; }
+            get { return values.Length == 0 ? null : values.Length == 1 ? values[0] : (object)values; }
         }
 
         public int Count
         {
-            get { return value == null ? 0 : 1; }
+            get { return values.Length; }
         }
 
         public object this[int index]
@@ -158,7 +160,7 @@ namespace System.DirectoryServices
                 {
                     throw new ArgumentOutOfRangeException("index");
                 }
-                return value;
+                return values[index];
             }
         }
     }

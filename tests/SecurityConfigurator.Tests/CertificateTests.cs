@@ -6,6 +6,7 @@ using System.Net;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using Jallavik.FileSync.Common.Sync;
+using Jallavik.SecurityConfig.Core;
 using Microsoft.Win32;
 using SecurityConfigHelp;
 using Xunit;
@@ -52,7 +53,8 @@ namespace SecurityConfigurator.Tests
             using (var standIns = new StandIns())
             using (var form = StandIns.OpenForm())
             {
-                Generate(form, 1, "Yes");
+                // The tools take their dates with "/" under a culture whose date separator is ".".
+                StandIns.InCulture("de-DE", () => Generate(form, 1, "Yes"));
 
                 var serverKey = PublicKey(Path.Combine(standIns.ServiceDir, Host + "_SyncServer.cer"));
                 Assert.Equal(new[] { Host + "_SyncClient.cer", Host + "_SyncClient.pfx", Host + "_SyncClient.pvk", Host + "_SyncServer.cer", Host + "_SyncServer.pfx", Host + "_SyncServer.pvk" },
@@ -123,6 +125,22 @@ namespace SecurityConfigurator.Tests
                 Assert.Empty(Directory.GetFiles(standIns.ServiceDir, "*.cer"));
                 Assert.Null(Registry.LocalMachine.OpenSubKey(StandIns.ServiceKey + "\\Server"));
                 Assert.True(button.Enabled);
+            }
+        }
+
+        [Fact]
+        public void CloudKeyStopsWithoutSuccessWhenMakecertShowsNoPrompt()
+        {
+            using (var standIns = new StandIns())
+            using (var form = StandIns.OpenForm())
+            {
+                // Under Mono no process has a main window, so makecert's prompt is never found.
+                Assert.Equal(new[] { "Warning" }, StandIns.Answering(() => AzureCertificateHandler.HandleButtonClick(form), "Yes"));
+                Assert.Equal("Could not create cloud certificate. Exiting", StandIns.Control<Label>(form, "statusLbl").Text.Trim());
+                Assert.True(form.SiteComboBox.Enabled);
+                // makecert ran in the program's folder, not in the current one.
+                Assert.True(File.Exists(Path.Combine(StandIns.ProgramDir, "JallavikCloud.cer")));
+                Assert.False(File.Exists("JallavikCloud.cer"));
             }
         }
 

@@ -69,8 +69,9 @@ namespace SecurityConfigurator.Tests
             using (var standIns = new StandIns())
             using (var form = StandIns.OpenForm())
             {
+                // HOSTBB's name holds HOSTB's, and the lists have spaces after their commas.
                 Keys(standIns, new[] { Host + "_SyncClient.cer", "HOSTB_SyncClient.cer", "HOSTB_SyncClient.pfx", "HOSTB_SyncClient.pvk" },
-                    new[] { Host + "_SyncClient.cer", "HOSTB_SyncClient.cer" }, Host + "_SyncClient.cer,HOSTB_SyncClient.cer", "HOSTB_SyncClient.pfx");
+                    new[] { Host + "_SyncClient.cer", "HOSTB_SyncClient.cer", "HOSTBB_SyncClient.cer" }, Host + "_SyncClient.cer, HOSTB_SyncClient.cer, HOSTBB_SyncClient.cer", "HOSTBB_SyncClient.pfx, HOSTB_SyncClient.pfx");
                 using (var manager = new CertificateManagerForm(form))
                 {
                     manager.Show();
@@ -82,17 +83,18 @@ namespace SecurityConfigurator.Tests
                     Assert.Equal(Host, grid.Rows[0].Cells[0].Value);
                     Assert.False(remove.Enabled);
 
-                    grid.CurrentCell = grid.Rows[1].Cells[1];
-                    grid.CurrentCell = grid.Rows[1].Cells[2];
+                    int hostB = Rows(grid).ToList().FindIndex(r => (string)r[0] == "HOSTB");
+                    grid.CurrentCell = grid.Rows[hostB].Cells[1];
+                    grid.CurrentCell = grid.Rows[hostB].Cells[2];
                     Assert.True(remove.Enabled);
                     Assert.Equal(new[] { "Warning", "Warning" }, StandIns.Answering(remove.PerformClick, "Yes", "Yes"));
 
-                    Assert.Equal(new[] { Host }, Rows(grid).Select(r => r[0]));
+                    Assert.Equal(new[] { Host, "HOSTBB" }, Rows(grid).Select(r => r[0]));
                     Assert.Empty(Directory.GetFiles(standIns.ServiceDir, "HOSTB*"));
                     var section = (Section)ConfigurationManager.OpenExeConfiguration(standIns.ServiceExe).GetSection("jallavik.serviceModel");
-                    Assert.Equal(new[] { Host + "_SyncClient.cer" }, section.PublicCertificates.Cast<PublicCertificateElement>().Select(e => e.Key));
-                    Assert.Equal(Host + "_SyncClient.cer", section.Services.Cast<ServiceElement>().Single().ClientCertificates);
-                    Assert.Equal("", section.EndPoints.Cast<EndPointElement>().Single().ClientCertificate);
+                    Assert.Equal(new[] { Host + "_SyncClient.cer", "HOSTBB_SyncClient.cer" }, section.PublicCertificates.Cast<PublicCertificateElement>().Select(e => e.Key));
+                    Assert.Equal(Host + "_SyncClient.cer, HOSTBB_SyncClient.cer", section.Services.Cast<ServiceElement>().Single().ClientCertificates);
+                    Assert.Equal("HOSTBB_SyncClient.pfx", section.EndPoints.Cast<EndPointElement>().Single().ClientCertificate);
                 }
             }
         }

@@ -31,8 +31,9 @@ namespace SecurityConfigurator.Tests
                 CreateSelfSignedCertificate = false
             };
 
-            Assert.Equal("-r -n CN=Cloud -b 01/31/2024 -sky 1 -sv \"my key.pvk\" \"Cloud.cer\" -a sha256 -pe -sr currentuser -len 2048",
-                MakeCertArgumentBuilder.GenerateArgument(arg));
+            // The date keeps its "/" under a culture whose date separator is ".".
+            StandIns.InCulture("de-DE", () => Assert.Equal("-r -n CN=Cloud -b 01/31/2024 -sky 1 -sv \"my key.pvk\" \"Cloud.cer\" -a sha256 -pe -sr currentuser -len 2048",
+                MakeCertArgumentBuilder.GenerateArgument(arg)));
             Assert.Equal("", MakeCertArgumentBuilder.GenerateArgument(new MakeCertArgument()));
             Assert.Equal("", MakeCertArgumentBuilder.GenerateArgument(null));
         }
@@ -68,6 +69,8 @@ namespace SecurityConfigurator.Tests
             Assert.Empty(list.FindAll("ConnStr9"));
             Assert.Equal("http://c/cms", list.GetSiteDBSettingsForConnection(list, "SERVER=c;DATABASE=two;").SitePath);
             Assert.Null(list.GetSiteDBSettingsForConnection(list, "server=D;"));
+            // The fixed attributes, "active" among them, are no extra parameters.
+            Assert.Empty(list[0].Parameters.AllKeys);
         }
 
         [Fact]

@@ -24,6 +24,8 @@ namespace SecurityConfigurator.Tests
                 var sites = read.GetCmsSites();
 
                 Assert.Equal(new[] { "./sites/cms1", "./sites/cms2", "./sites/cms3" }, sites.Select(s => s.SitePhysicalPath));
+                // Site 1's images folder is no application; site 2 has two bindings, the first on 8080.
+                Assert.Equal(new[] { "/1", "/oldcms", "/2", "/static", "/3", "/4" }, new ReadIISInfo().GetWebDirs().Select(d => d.ApplicationName));
                 Assert.Equal(new[] { "CMS1", "CMS2", "CMS3" }, connections.Select(c => c.ConnectionString.Split(';')[1].Substring(9)));
                 var cms2 = sites[1];
                 Assert.Equal("/2", cms2.ApplicationName);
@@ -70,6 +72,9 @@ namespace SecurityConfigurator.Tests
                 form.SiteComboBox.SelectedIndex = 2;
                 Assert.Equal(new[] { "2", "./sites/cms2", "127.0.0.1," + standIns.Port, "CMS2" },
                     new[] { form.LblSiteId.Text, form.LblAssetsPathEdit.Text, form.LblDBServer.Text, form.LblDBName.Text });
+
+                form.DBNameLabel.Text = "Data Source=SQL1;Initial Catalog=CMS9";
+                Assert.Equal(new[] { "SQL1", "CMS9" }, new[] { form.LblDBServer.Text, form.LblDBName.Text });
 
                 form.SiteComboBox.SelectedIndex = 0;
                 Assert.All(new[] { form.LblSiteId, form.LblAssetsPathEdit, form.LblDBServer, form.LblDBName }, l => Assert.Equal("*********************", l.Text));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -133,6 +134,23 @@ namespace SecurityConfigurator.Tests
                 timer.Stop();
             }
             return shown;
+        }
+
+        /// <summary>
+        /// Runs the action under the culture named, on this thread.
+        /// </summary>
+        public static void InCulture(string name, Action action)
+        {
+            CultureInfo previous = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new CultureInfo(name);
+            try
+            {
+                action();
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = previous;
+            }
         }
 
         public static T Control<T>(Form form, string name) where T : Control

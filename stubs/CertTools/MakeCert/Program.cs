@@ -35,10 +35,10 @@ namespace MakeCert
                         subject = args[++i];
                         break;
                     case "-b":
-                        notBefore = DateTime.ParseExact(args[++i], "MM/dd/yyyy", CultureInfo.CurrentCulture);
+                        notBefore = DateTime.ParseExact(args[++i], "MM/dd/yyyy", CultureInfo.InvariantCulture);
                         break;
                     case "-e":
-                        notAfter = DateTime.ParseExact(args[++i], "MM/dd/yyyy", CultureInfo.CurrentCulture);
+                        notAfter = DateTime.ParseExact(args[++i], "MM/dd/yyyy", CultureInfo.InvariantCulture);
                         break;
                     case "-sky":
                         string sky = args[++i].ToLowerInvariant();
