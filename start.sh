@@ -13,7 +13,7 @@ SQL_PORT=${SQL_PORT:-14330}
 ASSET_PORT=${ASSET_PORT:-14380}
 run=$(mkdir -p "${RUN_DIR:-run}" && cd "${RUN_DIR:-run}" && pwd)
 dotnet build Security.sln -nologo -v q >/dev/null
-cp -ru 004_SecurityConfigurator/bin/Debug/net48/. "$run/"
+cp -ru SecurityConfigurator/bin/Debug/net48/. "$run/"
 cp -u examples/CertificateManagerHost/bin/Debug/net48/CertificateManagerHost.exe* "$run/"
 if [ ! -d "$run/sites" ]; then
   cp -r stubs/sites "$run/sites" && mv "$run/sites/MetaBase.xml" "$run/"
