@@ -17,7 +17,7 @@ namespace SecurityConfigurator
         /// </summary>
         private string _appName;
         private string _sitePort;
-        private string _sitePath;
+        private string _webServicePath;
         private string _SMTPServer;
         /// <summary>
         /// Starts at 0 until set; any Int32, zero or negative, is accepted.
@@ -114,13 +114,11 @@ namespace SecurityConfigurator
         {
             get
             {
-                // WebServicePath is backed by the _sitePath field; this class has no property
-                // named SitePath.
-                return _sitePath;
+                return _webServicePath;
             }
             set
             {
-                _sitePath = value;
+                _webServicePath = value;
             }
         }
 
