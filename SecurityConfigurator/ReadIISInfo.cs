@@ -19,8 +19,7 @@ namespace SecurityConfigurator
             _webDirs = new List<SiteInformation>(1);
             foreach (DirectoryEntry dirEntry in IISSites)
             {
-                List<SiteInformation> siteInfo = GetWebDirectories(dirEntry);
-                _webDirs.AddRange(siteInfo);
+                _webDirs.AddRange(GetWebDirectories(dirEntry));
             }
         }
         #endregion
@@ -77,13 +76,13 @@ namespace SecurityConfigurator
                 String portNumber = "80";
                 if (serverBindings.Length > 1)
                 {
-                    portNumber = objEntry.Properties["ServerBindings"][0].ToString().Split(':')[1];
+                    portNumber = serverBindings[1];
                 }
                 objEntry.Properties["ServerComment"].Value.ToString();
                 // Switches to the site's Root node; from here on objEntry is the root directory,
                 // not the server.
                 objEntry = new DirectoryEntry("IIS://localhost/W3svc/" + siteName + "/Root");
-                var chldNodes = objEntry.Children;
+                var childNodes = objEntry.Children;
                 if (string.Compare(objEntry.SchemaClassName, "IIsWebServer") == 0 || string.Compare(objEntry.SchemaClassName, "IIsWebDirectory") == 0 || string.Compare(objEntry.SchemaClassName, "IIsWebVirtualDir") == 0)
                 {
                     SiteInformation siteInfo = new SiteInformation();
@@ -127,7 +126,7 @@ namespace SecurityConfigurator
                 // Only direct children of Root are scanned; deeper virtual directories are not
                 // found. A child that is no application (no AppRoot) belongs to the root's
                 // application and is passed over.
-                foreach (DirectoryEntry childEntry in chldNodes)
+                foreach (DirectoryEntry childEntry in childNodes)
                 {
                     if ((string.Compare(childEntry.SchemaClassName, "IIsWebServer") == 0 || string.Compare(childEntry.SchemaClassName, "IIsWebDirectory") == 0 || string.Compare(childEntry.SchemaClassName, "IIsWebVirtualDir") == 0) && childEntry.Properties["AppRoot"].Value != null)
                     {
