@@ -15,8 +15,7 @@ namespace SecurityConfigurator
         /// </summary>
         public void addDetails(string ComputerName, EntryAspects aspect )
         {
-            CertificateDetails p = null;
-            p = this.Find((match)=>match.ComputerName == ComputerName);
+            CertificateDetails p = this.Find((match)=>match.ComputerName == ComputerName);
             if (p != null)
             {
                 this.Remove(p);          
@@ -43,41 +42,40 @@ namespace SecurityConfigurator
             get { return (aspects & EntryAspects.CerFile) == EntryAspects.CerFile; }
             // The bit is set when value is true and cleared when it is false; other bits stay
             // untouched.
-            set {aspects = value ?  (aspects |= EntryAspects.CerFile):(aspects & (~EntryAspects.CerFile)); }
+            set {aspects = value ? (aspects | EntryAspects.CerFile):(aspects & (~EntryAspects.CerFile)); }
         }
         public bool hasPfx
         {
             get { return (aspects & EntryAspects.PfxFile) == EntryAspects.PfxFile; }
-            set { aspects = value ? (aspects |= EntryAspects.PfxFile) : (aspects & (~EntryAspects.PfxFile)); }
+            set { aspects = value ? (aspects | EntryAspects.PfxFile) : (aspects & (~EntryAspects.PfxFile)); }
         }
         public bool hasPvk
         {
             get { return (aspects & EntryAspects.PvkFile) == EntryAspects.PvkFile; }
-            set { aspects = value ? (aspects |= EntryAspects.PvkFile) : (aspects & (~EntryAspects.PvkFile)); }
+            set { aspects = value ? (aspects | EntryAspects.PvkFile) : (aspects & (~EntryAspects.PvkFile)); }
         }
 
         public bool hasCertKeyEntry
         {
             get { return (aspects & EntryAspects.CertKeyEntry) == EntryAspects.CertKeyEntry; }
-            set { aspects = value ? (aspects |= EntryAspects.CertKeyEntry) : (aspects & (~EntryAspects.CertKeyEntry)); }
+            set { aspects = value ? (aspects | EntryAspects.CertKeyEntry) : (aspects & (~EntryAspects.CertKeyEntry)); }
         }
         public bool hasServiceEntry
         {
             get { return (aspects & EntryAspects.ServiceKeyEntry) == EntryAspects.ServiceKeyEntry; }
-            set { aspects = value ? (aspects |= EntryAspects.ServiceKeyEntry) : (aspects & (~EntryAspects.ServiceKeyEntry)); }
+            set { aspects = value ? (aspects | EntryAspects.ServiceKeyEntry) : (aspects & (~EntryAspects.ServiceKeyEntry)); }
         }
         public bool hasEndPointEntry
         {
             get { return (aspects & EntryAspects.EndPointKeyEntry) == EntryAspects.EndPointKeyEntry; }
-            set { aspects = value ? (aspects |= EntryAspects.EndPointKeyEntry) : (aspects & (~EntryAspects.EndPointKeyEntry)); }
+            set { aspects = value ? (aspects | EntryAspects.EndPointKeyEntry) : (aspects & (~EntryAspects.EndPointKeyEntry)); }
         }
 
         public object[] toObjectArray()
         {
             // Column order is name, then Cer, Pfx, Pvk, cert key, service and endpoint entries, so
             // grid columns must follow this order.
-            object[] arr = new object[] {ComputerName, hasCer, hasPfx, hasPvk, hasCertKeyEntry, hasServiceEntry, hasEndPointEntry};
-            return arr;
+            return new object[] {ComputerName, hasCer, hasPfx, hasPvk, hasCertKeyEntry, hasServiceEntry, hasEndPointEntry};
         }
 
     }

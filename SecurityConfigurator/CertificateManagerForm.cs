@@ -33,9 +33,9 @@ namespace SecurityConfigurator
             this.loadFiles();
             this.readServiceConfigFile();
             certGridView1.Rows.Clear();
-            foreach (CertificateDetails detal in CertData)
+            foreach (CertificateDetails details in CertData)
             {
-                certGridView1.Rows.Add(detal.toObjectArray());
+                certGridView1.Rows.Add(details.toObjectArray());
             }
 
             // Stays disabled until a selection change enables it.
@@ -185,9 +185,9 @@ namespace SecurityConfigurator
             {
                 if (dvRow.Selected)
                 {
-                    string ToolField = dvRow.Cells["ComputerName"].Value as string;
+                    string computerName = dvRow.Cells["ComputerName"].Value as string;
 
-                    if (ToolField == parent.LocalServerText)
+                    if (computerName == parent.LocalServerText)
                     {
                         string displayMessage = "You cannot delete the key for the local server.";
                         caption = "Error";
@@ -208,11 +208,11 @@ namespace SecurityConfigurator
                             }
                         }
 
-                        string displayMessageNextRemove = "Are you sure you want to delete the keys for " + ToolField + "? This will break all syncing activity between the two machines for all sites.";
+                        string displayMessageNextRemove = "Are you sure you want to delete the keys for " + computerName + "? This will break all syncing activity between the two machines for all sites.";
                         caption = "Warning";
                         if (MessageBox.Show(displayMessageNextRemove, caption, MessageBoxButtons.YesNo, MessageBoxIcon.Warning) == DialogResult.Yes)
                         {
-                            this.doDelete(ToolField);
+                            this.doDelete(computerName);
                             changed = true;
                         }
                     }
@@ -235,8 +235,7 @@ namespace SecurityConfigurator
             new FileInfo(path + System.IO.Path.DirectorySeparatorChar + ComputerName + "_SyncClient.cer").Delete();
             new FileInfo(path + System.IO.Path.DirectorySeparatorChar + ComputerName + "_SyncClient.pfx").Delete();
             new FileInfo(path + System.IO.Path.DirectorySeparatorChar + ComputerName + "_SyncClient.pvk").Delete();
-            System.Configuration.Configuration xmlConfig = null;
-            xmlConfig = ConfigurationManager.OpenExeConfiguration(parent.ServicePath);
+            System.Configuration.Configuration xmlConfig = ConfigurationManager.OpenExeConfiguration(parent.ServicePath);
             Jallavik.FileSync.Common.Sync.Section serviceSection = (Jallavik.FileSync.Common.Sync.Section)xmlConfig.GetSection("jallavik.serviceModel");
             if (serviceSection != null)
             {
@@ -258,14 +257,12 @@ namespace SecurityConfigurator
                     if (item.ClientCertificates.Length > 0 && item.ClientCertificates.ToUpper().Contains((ComputerName + "_SyncClient.cer").ToUpper()))
                     {
                         List<string> clientCertList = new List<string>();
-                        string aggregatedString = "";
                         clientCertList.AddRange(item.ClientCertificates.Split(','));
                         clientCertList.RemoveAll(delegate (string cert) { return string.Equals(cert.Trim(), ComputerName + "_SyncClient.cer", StringComparison.OrdinalIgnoreCase); });
                         // Aggregate throws on an empty list, hence the count check. Example:
                         // "A_SyncClient.cer,B_SyncClient.cer" minus A gives "B_SyncClient.cer";
                         // removing the only entry gives "".
-                        aggregatedString = clientCertList.Count > 0 ? clientCertList.Aggregate((left, right) => (left + "," + right)) : "";
-                        item.ClientCertificates = aggregatedString;
+                        item.ClientCertificates = clientCertList.Count > 0 ? clientCertList.Aggregate((left, right) => (left + "," + right)) : "";
                     }
                 }
 
@@ -274,11 +271,9 @@ namespace SecurityConfigurator
                     if (item.ClientCertificate.Length > 0 && item.ClientCertificate.ToUpper().Contains((ComputerName + "_SyncClient.pfx").ToUpper()))
                     {
                         List<string> endpointCertList = new List<string>();
-                        string aggregatedString = "";
                         endpointCertList.AddRange(item.ClientCertificate.Split(','));
                         endpointCertList.RemoveAll(delegate (string cert) { return string.Equals(cert.Trim(), ComputerName + "_SyncClient.pfx", StringComparison.OrdinalIgnoreCase); });
-                        aggregatedString = endpointCertList.Count > 0 ? endpointCertList.Aggregate((left, right) => (left + "," + right)) : "";
-                        item.ClientCertificate = aggregatedString;
+                        item.ClientCertificate = endpointCertList.Count > 0 ? endpointCertList.Aggregate((left, right) => (left + "," + right)) : "";
                     }
                 }
             }
@@ -300,7 +295,6 @@ namespace SecurityConfigurator
             if (e.ColumnIndex > 0 && e.RowIndex > -1)
             {
                 DataGridView dgv = sender as DataGridView;
-                var vals = dgv.Rows[e.RowIndex].DataBoundItem;
 
                 if (dgv.Rows[e.RowIndex].Cells[e.ColumnIndex].Value.ToString() == "True")
                 {
@@ -317,9 +311,9 @@ namespace SecurityConfigurator
         {
             // A single selected local-server row disables Remove and stops the loop, so later rows
             // cannot re-enable it. An empty selection leaves the button as it was.
-            foreach (var row in ((DataGridView)sender).SelectedRows)
+            foreach (DataGridViewRow row in ((DataGridView)sender).SelectedRows)
             {
-                if (((DataGridViewRow)row).Cells[0].Value as string == parent.LocalServerText)
+                if (row.Cells[0].Value as string == parent.LocalServerText)
                 {
                     this.Remove.Enabled = false;
                     return;
