@@ -27,8 +27,8 @@ namespace SecurityConfigurator
 			int procId = Process.GetCurrentProcess().Id;
 			// The current process is found only to get its name. Any process with the same name
 			// counts as another instance.
-			Process[] allProcessess = Process.GetProcesses();
-			foreach (Process proc in allProcessess)
+			Process[] allProcesses = Process.GetProcesses();
+			foreach (Process proc in allProcesses)
 			{
 				if (proc.Id == procId)
 				{

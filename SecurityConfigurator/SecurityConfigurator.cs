@@ -43,7 +43,7 @@ namespace SecurityConfigurator
 		/// Service name given to ServiceController. The registry paths in the methods below spell
 		/// the same name out in full.
 		/// </summary>
-		private const string ExeName = "JallavikWindowsServices30";
+		private const string ServiceName = "JallavikWindowsServices30";
 		private const string ServerKeyName = @"JallavikWindowsServices30\Server";
 		private const string ClientKeyName = @"JallavikWindowsServices30\Clients";
 
@@ -373,7 +373,7 @@ namespace SecurityConfigurator
 
 
 				// Copy all certificates to the Jallavik service directory
-				System.Threading.Thread.Sleep(1000);
+				Thread.Sleep(1000);
 				// This also sets publicKey from the server .cer, replacing the registry value.
 				// That key is what each web.config and the Clients registry key receive.
 				this.CopyServerAndClientFilesToService(out publicKey);
@@ -385,7 +385,7 @@ namespace SecurityConfigurator
 				String CertPath = privateAssetsPathEdit.Text + Path.DirectorySeparatorChar;
 
 				UpdateStatusTextInWorkerThread("Updating web config file started                                         ");
-				System.Threading.Thread.Sleep(1000);
+				Thread.Sleep(1000);
 
 				// With "All", only sites whose folder exists are configured. Other sites are
 				// skipped without a message.
@@ -506,9 +506,7 @@ namespace SecurityConfigurator
 				{
 					foreach (string fileName in Directory.GetFiles(remoteServer.Text, "*Client.cer"))
 					{
-						string name = Path.GetFileName(fileName);
-						File.Copy(fileName, CertPath + Path.DirectorySeparatorChar + name, true);
-						name = Path.GetFileName(fileName);
+						File.Copy(fileName, CertPath + Path.DirectorySeparatorChar + Path.GetFileName(fileName), true);
 					}
 				}
 
@@ -516,7 +514,6 @@ namespace SecurityConfigurator
 				{
 					foreach (string fileName in Directory.GetFiles(remoteServer.Text, "*Client.pvk"))
 					{
-						string name = Path.GetFileName(fileName);
 						File.Copy(fileName, CertPath + Path.DirectorySeparatorChar + Path.GetFileName(fileName), true);
 					}
 				}
@@ -525,7 +522,6 @@ namespace SecurityConfigurator
 				{
 					foreach (string fileName in Directory.GetFiles(remoteServer.Text, "*Client.pfx"))
 					{
-						string name = Path.GetFileName(fileName);
 						File.Copy(fileName, CertPath + Path.DirectorySeparatorChar + Path.GetFileName(fileName), true);
 					}
 				}
@@ -813,9 +809,7 @@ namespace SecurityConfigurator
 		/// </summary>
 		private void SaveClientCertificate(string encodedValue, string certificateName)
 		{
-			Configuration config = null;
-
-			config = ConfigurationManager.OpenExeConfiguration(ServicePath);
+			Configuration config = ConfigurationManager.OpenExeConfiguration(ServicePath);
 
 			Section s = (Section)config.GetSection("jallavik.serviceModel");
 			if (s != null)
@@ -879,12 +873,11 @@ namespace SecurityConfigurator
 		/// </summary>
 		private void SaveServerClientCertificate(String encodedValue, SiteInformation siteInfo)
 		{
-			Configuration config = null;
 			string configFile = siteInfo.SitePhysicalPath + "\\web.config";
 
 			ExeConfigurationFileMap map = new ExeConfigurationFileMap();
 			map.ExeConfigFilename = configFile;
-			config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
+			Configuration config = ConfigurationManager.OpenMappedExeConfiguration(map, ConfigurationUserLevel.None);
 
 			// Goes to the log file when InitializeWriter succeeded.
 			Console.WriteLine(config.FilePath);
@@ -931,7 +924,7 @@ namespace SecurityConfigurator
 			System.ServiceProcess.ServiceController oSC = new System.ServiceProcess.ServiceController();
 
 			oSC.MachineName = ".";
-			oSC.ServiceName = ExeName;
+			oSC.ServiceName = ServiceName;
 			try
 			{
 				if (oSC.Status == System.ServiceProcess.ServiceControllerStatus.Running)
@@ -1144,11 +1137,8 @@ namespace SecurityConfigurator
             // case and with or without a trailing ";". For "server=SQL1;database=CMS400;" the
             // labels show SQL1 and CMS400.
             SqlConnectionStringBuilder connection = new SqlConnectionStringBuilder(this.dbNameLabel.Text);
-            string dbServerPieceTempString = connection.DataSource;
-			this.lblDBServer.Text = dbServerPieceTempString;
-
-			string dbNamePieceTempString = connection.InitialCatalog;
-			this.lblDBName.Text = dbNamePieceTempString;
+			this.lblDBServer.Text = connection.DataSource;
+			this.lblDBName.Text = connection.InitialCatalog;
         }
 	}
 
