@@ -91,7 +91,7 @@ namespace SecurityConfigurator
                     SiteDbSettings sdbSettings = new SiteDbSettings();
                     sdbSettings.Name = sName;
                     sdbSettings.ConnectionString = _connectionStrings[i].ConnectionString;
-                    sdbSettings.SitePath = _siteInfo[i].WebServicePath.Substring(0, _siteInfo[i].WebServicePath.LastIndexOf("/"));
+                    sdbSettings.SitePath = sitePath;
                     sdbSettings.Type = "cms400";
                     sdbSettings.Active = "true";
                     try

@@ -497,8 +497,7 @@ namespace SecurityConfigurator
             // SelectedIndex must be within GetCmsSites(); otherwise the list indexer throws.
             var sitePhysicalPath = sitesList[SelectedIndex].SitePhysicalPath;
 
-            searchHelpFile = sitesList[SelectedIndex].SitePhysicalPath;
-            searchHelpFile = searchHelpFile.ToLower();
+            searchHelpFile = sitePhysicalPath.ToLower();
 
             // Looks in the workarea folder unless the path already contains "workarea" after its
             // first character.
