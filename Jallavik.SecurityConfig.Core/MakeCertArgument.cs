@@ -94,7 +94,7 @@ namespace Jallavik.SecurityConfig.Core
         /// Specifies that a CRL file with the same name as the CER file name but with a .crl extension 
         /// will also be generated. The next update time is set to 24 hours from the time of generation.
         /// </summary>
-        public bool? GenerateCertificateRelocationList { get; set; }
+        public bool? GenerateCertificateRevocationList { get; set; }
 
         /// <summary>
         /// end is 1 and authority is 2; 0 names no member.
@@ -279,7 +279,7 @@ namespace Jallavik.SecurityConfig.Core
         public string CertificateOrCrlFileToBeSigned { get; set; }
         
         /// <summary>
-        /// Has no summary. CreateAzureKey puts the .cer file name here and leaves
+        /// The output certificate file. CreateAzureKey puts the .cer file name here and leaves
         /// SubjectCertificateFile unset.
         /// </summary>
         public string FileName { get; set; }

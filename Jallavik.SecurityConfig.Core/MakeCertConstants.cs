@@ -63,7 +63,7 @@ namespace Jallavik.SecurityConfig.Core
         /// <summary>
         /// Generate a certificate revocation list (CRL) for this CA
         /// </summary>
-        public const string GenerateCertificateRelocationList = "-crl";
+        public const string GenerateCertificateRevocationList = "-crl";
 
         /// <summary>
         /// Certificate type. These are optional, predefined certificate extension and key usage information. There is no check for correctness. Certificate Type and extensions file cannot be specified at the same time.
