@@ -30,12 +30,12 @@ namespace Jallavik.Cms.Instrumentation
         {
             // The switch level is read from the "LogLevel" switch in the application
             // configuration.
-            setLogLevel = new TraceSwitch(LOG_LEVEL_SWITCH, LOG_LEVEL_DESC);
+            logLevelSwitch = new TraceSwitch(LOG_LEVEL_SWITCH, LOG_LEVEL_DESC);
             threadSafeMethodStacks = new Dictionary<int, Stack<StackTimerInfo>>();
         }
         #region Fields
 
-        private TraceSwitch setLogLevel;
+        private TraceSwitch logLevelSwitch;
         /// <summary>
         /// Maps a managed thread id to that thread's stack of open traced methods.
         /// </summary>
@@ -291,7 +291,7 @@ namespace Jallavik.Cms.Instrumentation
         {
             // LogLevel values 1 to 4 line up with TraceLevel Error to Verbose, so the two enums
             // can be compared as integers. Tracing runs only when the switch is at Verbose (4).
-            if (((int)logInstance.setLogLevel.Level >= (int)LogLevel.Verbose))
+            if (((int)logInstance.logLevelSwitch.Level >= (int)LogLevel.Verbose))
             {
                 string stackInfo = logInstance.GetCallingMethodInfo();
                 // Each thread keeps its own stack, keyed by ManagedThreadId. The lock guards the
@@ -305,7 +305,6 @@ namespace Jallavik.Cms.Instrumentation
                         Stack<StackTimerInfo> StackItem = new Stack<StackTimerInfo>();
                         StackItem.Push(new StackTimerInfo(stackInfo));
                         logInstance.threadSafeMethodStacks.Add(Thread.CurrentThread.ManagedThreadId, StackItem);
-                        StackItem = null;
                     }
                     else
                     {
@@ -326,7 +325,7 @@ namespace Jallavik.Cms.Instrumentation
         /// </summary>
         public static void WriteEndMethod()
         {
-            if (((int)logInstance.setLogLevel.Level >= (int)LogLevel.Verbose))
+            if (((int)logInstance.logLevelSwitch.Level >= (int)LogLevel.Verbose))
             {
                 string sMsg = string.Empty;
                 string stackInfo = logInstance.GetCallingMethodInfo();
@@ -488,7 +487,7 @@ namespace Jallavik.Cms.Instrumentation
             for (int i = 0; i < aryStackFrame.Length; i++)
             {
                 System.Reflection.MethodBase objMethodBase = aryStackFrame[i].GetMethod();
-                ParameterInfo[] parInfo = aryStackFrame[i].GetMethod().GetParameters();
+                ParameterInfo[] parInfo = objMethodBase.GetParameters();
                 if (objMethodBase.DeclaringType != this.GetType())
                 {
                     //record who called the current method here
@@ -538,7 +537,7 @@ namespace Jallavik.Cms.Instrumentation
             bool shouldLog = false;
 
             // A switch set to Off blocks every level, including Error.
-            if (logInstance.setLogLevel.Level != TraceLevel.Off)
+            if (logInstance.logLevelSwitch.Level != TraceLevel.Off)
             {
                 // Convert Jallavik LogLevel to TraceLevel so we can compare.
                 TraceLevel messageLevel = ConvertToTraceLevel(level);
@@ -546,7 +545,7 @@ namespace Jallavik.Cms.Instrumentation
                 // First convert the level values to Integers.
                 // Messages will always go through if they are less than or equal
                 // to the current log level.
-                if (Convert.ToInt32(logInstance.setLogLevel.Level) >= Convert.ToInt32(messageLevel))
+                if (Convert.ToInt32(logInstance.logLevelSwitch.Level) >= Convert.ToInt32(messageLevel))
                 {
                     shouldLog = true;
                 }
