@@ -25,7 +25,7 @@ namespace SecurityConfigurator
         List<SiteInformation> _webDirs;
         List<SiteInformation> _cmsWebDirs;
         ConfigurationHandler _handler;
-        private string _webConfigPath;
+        private string _webServicePath;
 
         #endregion
 
@@ -110,10 +110,10 @@ namespace SecurityConfigurator
         /// <summary>
         /// Checks whether the directory is a cms enabled site and updates site information
         /// </summary>
-        /// <param name="webConfigPath">Web config path information</param>
+        /// <param name="siteInfo">Site information</param>
         /// <param name="connectionString">Connection string</param>
         /// <returns>Returns true if the sitePath is a cms site else false.</returns>
-        private bool IsCMSSite(SiteInformation webConfigPath, ref ConnectionStringSettings connectionString)
+        private bool IsCMSSite(SiteInformation siteInfo, ref ConnectionStringSettings connectionString)
         {
             try
             {
@@ -123,13 +123,13 @@ namespace SecurityConfigurator
                     // Entries whose path starts with "/" carry only an application name, so the
                     // configuration is opened through IIS by site and application instead of by
                     // file.
-                    if (webConfigPath.SitePhysicalPath.StartsWith("/"))
+                    if (siteInfo.SitePhysicalPath.StartsWith("/"))
                     {
-                        config = WebConfigurationManager.OpenWebConfiguration(webConfigPath.ApplicationName, webConfigPath.SiteName);
+                        config = WebConfigurationManager.OpenWebConfiguration(siteInfo.ApplicationName, siteInfo.SiteName);
                     }
                     else
                     {
-                        string configPath = webConfigPath.SitePhysicalPath + "\\web.config";
+                        string configPath = siteInfo.SitePhysicalPath + "\\web.config";
                         if (File.Exists(configPath))
                         {
                             ExeConfigurationFileMap fileMap = new ExeConfigurationFileMap { ExeConfigFilename = configPath };
@@ -163,25 +163,25 @@ namespace SecurityConfigurator
                             // check later then throws and the outer catch rejects the site.
                             connectionString = connectionsSection.ConnectionStrings["Jallavik.DbConnection"];
 
-                            var searchSectionCollections = (Jallavik.Cms.WebSearch.Configuration)config.GetSection("webSearch");
+                            var searchSection = (Jallavik.Cms.WebSearch.Configuration)config.GetSection("webSearch");
                       
                             // Catalogue names are taken from the first provider only; a site without
                             // the section has none.
-                            if (searchSectionCollections != null && searchSectionCollections.DefaultProvider != null && searchSectionCollections.Providers != null && searchSectionCollections.Providers.Count >= 1)
+                            if (searchSection != null && searchSection.DefaultProvider != null && searchSection.Providers != null && searchSection.Providers.Count >= 1)
                             {
-                                webConfigPath.PubCatalogName = searchSectionCollections.Providers[0].Parameters["catalogName"];
-                                webConfigPath.PrivCatalogName =  searchSectionCollections.Providers[0].Parameters["privateCatalogName"];
+                                siteInfo.PubCatalogName = searchSection.Providers[0].Parameters["catalogName"];
+                                siteInfo.PrivCatalogName =  searchSection.Providers[0].Parameters["privateCatalogName"];
                             }
                             
                             // A missing WSPath, SMTP or ek_sitePath key makes .Value throw and
                             // rejects the whole site.
                             configElement = config.AppSettings.Settings["WSPath"];
-                            webConfigPath.WebServicePath = configElement.Value;
-                            webConfigPath.SiteVersion = siteVersion;
+                            siteInfo.WebServicePath = configElement.Value;
+                            siteInfo.SiteVersion = siteVersion;
                             
                             if (config.FilePath != "")
                             {
-                                webConfigPath.SitePhysicalPath = Path.GetDirectoryName(config.FilePath);                              
+                                siteInfo.SitePhysicalPath = Path.GetDirectoryName(config.FilePath);                              
                             }
 
                             #region ApplicationPath
@@ -189,35 +189,35 @@ namespace SecurityConfigurator
                             // images. The workarea folder is not checked.
                             var locationFilesMissing = new[] { false, false, false, false };
 
-                            webConfigPath.AssetLocation = webConfigPath.SitePhysicalPath + "\\assets";
+                            siteInfo.AssetLocation = siteInfo.SitePhysicalPath + "\\assets";
                             // Collapses the doubled separator produced when the physical path
                             // already ends in "\".
-                            webConfigPath.AssetLocation = webConfigPath.AssetLocation.Replace("\\\\", "\\");
-                            if (!Directory.Exists(webConfigPath.AssetLocation))
+                            siteInfo.AssetLocation = siteInfo.AssetLocation.Replace("\\\\", "\\");
+                            if (!Directory.Exists(siteInfo.AssetLocation))
                             {
                                 locationFilesMissing[0] = true;
                             }
 
-                            webConfigPath.PrivateAssetLocation = webConfigPath.SitePhysicalPath + "\\privateassets";
-                            webConfigPath.PrivateAssetLocation = webConfigPath.PrivateAssetLocation.Replace("\\\\", "\\");
-                            if (!Directory.Exists(webConfigPath.PrivateAssetLocation))
+                            siteInfo.PrivateAssetLocation = siteInfo.SitePhysicalPath + "\\privateassets";
+                            siteInfo.PrivateAssetLocation = siteInfo.PrivateAssetLocation.Replace("\\\\", "\\");
+                            if (!Directory.Exists(siteInfo.PrivateAssetLocation))
                             {
                                 locationFilesMissing[1] = true;
                             }
 
-                            webConfigPath.UploadedFilesLocation = webConfigPath.SitePhysicalPath + "\\uploadedFiles";
-                            webConfigPath.UploadedFilesLocation = webConfigPath.UploadedFilesLocation.Replace("\\\\", "\\");
-                            if (!Directory.Exists(webConfigPath.UploadedFilesLocation))
+                            siteInfo.UploadedFilesLocation = siteInfo.SitePhysicalPath + "\\uploadedFiles";
+                            siteInfo.UploadedFilesLocation = siteInfo.UploadedFilesLocation.Replace("\\\\", "\\");
+                            if (!Directory.Exists(siteInfo.UploadedFilesLocation))
                             {
                                 locationFilesMissing[2] = true;
                             }
 
-                            webConfigPath.WorkareaPath = webConfigPath.SitePhysicalPath + "\\workarea";
-                            webConfigPath.WorkareaPath = webConfigPath.WorkareaPath.Replace("\\\\", "\\");
+                            siteInfo.WorkareaPath = siteInfo.SitePhysicalPath + "\\workarea";
+                            siteInfo.WorkareaPath = siteInfo.WorkareaPath.Replace("\\\\", "\\");
 
-                            webConfigPath.UploadedImagesPath = webConfigPath.SitePhysicalPath + "\\uploadedImages";
-                            webConfigPath.UploadedImagesPath = webConfigPath.UploadedImagesPath.Replace("\\\\", "\\");
-                            if (!Directory.Exists(webConfigPath.UploadedImagesPath))
+                            siteInfo.UploadedImagesPath = siteInfo.SitePhysicalPath + "\\uploadedImages";
+                            siteInfo.UploadedImagesPath = siteInfo.UploadedImagesPath.Replace("\\\\", "\\");
+                            if (!Directory.Exists(siteInfo.UploadedImagesPath))
                             {
                                 locationFilesMissing[3] = true;
                             }
@@ -226,70 +226,70 @@ namespace SecurityConfigurator
                             // and only when at least one local folder is missing.
                             if ((locationFilesMissing[0] || locationFilesMissing[1] || locationFilesMissing[2] || locationFilesMissing[3]) && siteVersion >= 7.61)
                             {
-                                string ASwebservicePath = webConfigPath.WebServicePath.Substring(0, webConfigPath.WebServicePath.LastIndexOf("/"));
+                                string assetServicePath = siteInfo.WebServicePath.Substring(0, siteInfo.WebServicePath.LastIndexOf("/"));
                                 try
                                 {
 
-                                    ASwebservicePath = ASwebservicePath.Substring(0, ASwebservicePath.LastIndexOf("/") + 1);
-                                    ASwebservicePath += "assetmanagement/assetmanagement.asmx";
+                                    assetServicePath = assetServicePath.Substring(0, assetServicePath.LastIndexOf("/") + 1);
+                                    assetServicePath += "assetmanagement/assetmanagement.asmx";
 
-                                    AssetManagement.SitePathsForSync siteData = new AssetManagement.AssetManagementService() { Url = ASwebservicePath }.GetDataForCurrentSite();
+                                    AssetManagement.SitePathsForSync siteData = new AssetManagement.AssetManagementService() { Url = assetServicePath }.GetDataForCurrentSite();
                                     
                                     if (locationFilesMissing[0])
                                     {
-                                        webConfigPath.AssetLocation = siteData.AssetsPath.Replace("/", "\\");
+                                        siteInfo.AssetLocation = siteData.AssetsPath.Replace("/", "\\");
                                     }
                                     if (locationFilesMissing[1])
                                     {
-                                        webConfigPath.PrivateAssetLocation = siteData.PrivateAssetsPath.Replace("/", "\\");
+                                        siteInfo.PrivateAssetLocation = siteData.PrivateAssetsPath.Replace("/", "\\");
                                     }
                                     if (locationFilesMissing[2])
                                     {
-                                        webConfigPath.UploadedFilesLocation = siteData.UploadedFilesPath.Replace("/", "\\");
+                                        siteInfo.UploadedFilesLocation = siteData.UploadedFilesPath.Replace("/", "\\");
                                     }
                                     if (locationFilesMissing[3])
                                     {
-                                        webConfigPath.UploadedImagesPath = siteData.UploadedImagesPath.Replace("/", "\\");
+                                        siteInfo.UploadedImagesPath = siteData.UploadedImagesPath.Replace("/", "\\");
                                     }
                                 }
                                 catch (Exception ex)
                                 {
                                     // A failed service call is logged and the site is kept with
                                     // the local paths that could not be found.
-                                    Console.WriteLine(ex.Message + ASwebservicePath);
+                                    Console.WriteLine(ex.Message + assetServicePath);
                                 }
                             }
                             #endregion
 
                             #region Get smtp settings
                             configElement = config.AppSettings.Settings["ek_SMTPServer"];
-                            webConfigPath.SMTPServer = configElement.Value;
+                            siteInfo.SMTPServer = configElement.Value;
 
                             configElement = config.AppSettings.Settings["ek_SMTPPort"];
                             // Convert.ToInt32 throws on a non-numeric port, which rejects the
                             // site; a null value gives 0.
-                            webConfigPath.SMTPPort = Convert.ToInt32(configElement.Value);
+                            siteInfo.SMTPPort = Convert.ToInt32(configElement.Value);
 
                             configElement = config.AppSettings.Settings["ek_SMTPUser"];
-                            webConfigPath.SMTPUsername = configElement.Value;
+                            siteInfo.SMTPUsername = configElement.Value;
 
                             configElement = config.AppSettings.Settings["ek_SMTPPass"];
                             // The stored password is decoded with false, the reverse of the shift
                             // used when encoding.
-                            webConfigPath.SMTPPassword = EncodeString(false, configElement.Value);
+                            siteInfo.SMTPPassword = EncodeString(false, configElement.Value);
 
                             configElement = config.AppSettings.Settings["ek_sitePath"];
-                            webConfigPath.WebConfigSitePath = configElement.Value;
+                            siteInfo.WebConfigSitePath = configElement.Value;
                             #endregion
 
                             // DoesExist reads this field, so it must be set before Exists is
                             // called.
-                            _webConfigPath = webConfigPath.WebServicePath;
+                            _webServicePath = siteInfo.WebServicePath;
                             if (!_cmsWebDirs.Exists(DoesExist))
                             {
                                 if (IsConnectionStringValid(connectionString))
                                 {
-                                    _cmsWebDirs.Add(webConfigPath);
+                                    _cmsWebDirs.Add(siteInfo);
                                     return true;
                                 }
                                 return false;
@@ -352,7 +352,7 @@ namespace SecurityConfigurator
         /// <returns>Return true if the web service path is the same as the current website path else false.</returns>
         private bool DoesExist(SiteInformation siteInfo)
         {
-            if (siteInfo.WebServicePath == _webConfigPath)
+            if (siteInfo.WebServicePath == _webServicePath)
             {
                 return true;
             }
