@@ -302,14 +302,14 @@ namespace SecurityConfigurator
 
 			string msg = "Running this utility will Stop and Restart the Jallavik Windows Service";
 			const string caption = "Warning";
-			var result = MessageBoxButtons.YesNo;
+			var buttons = MessageBoxButtons.YesNo;
 			var icon = MessageBoxIcon.Warning;
 
 			UpdateStatusTextInWorkerThread("Starting certificate creation process       ");
 
 			if (radioButton2.Checked == false)
 			{
-				if (MessageBox.Show(msg, caption, result, icon) == DialogResult.No)
+				if (MessageBox.Show(msg, caption, buttons, icon) == DialogResult.No)
 				{
 					UiState(false);
 					return;
@@ -491,7 +491,7 @@ namespace SecurityConfigurator
 
 				// Confirmation is asked only after validation, so an invalid folder never triggers
 				// the warning.
-				if (MessageBox.Show(msg, caption, result, icon) == DialogResult.No)
+				if (MessageBox.Show(msg, caption, buttons, icon) == DialogResult.No)
 				{
 					UiState(false);
 					return;
